@@ -1,0 +1,9 @@
+namespace Shared 
+{ 
+	/// <summary>
+	/// An empty class with no members.
+	/// </summary>
+	class CombatScene 
+	{ 
+	} 
+} 

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Debug = UnityEngine.Debug;
+using UnityEngine.EventSystems;
+
+namespace ValbeLia.UI
+{
+    /// <summary>
+    /// A single scene instance, registered in Awake, prompts the player to buy missing currency.
+    /// Show must not be called before that Awake.
+    /// </summary>
+    public class BuyResourcesMessage : BluredWindow,
+                                     IEndDragHandler, IDragHandler
+    {
+        public static BuyResourcesMessage Instance;
+
+        public enum CurrencyType
+        {
+            Cristalls,
+            Gold,
+        }
+        [Serializable]
+        public class ResourceSprite
+        {
+            public string Name;
+            public Image Image;
+            public string LinkName;
+        }
+
+        public Action  OnConfirm;
+        public Action  OnCancel;
+        public Text    AmountText;
+        public Image   ResourceImage;
+
+        public List<ResourceSprite> SpriteList;
+
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+
+
+        public void ShowCristallShop()
+        {
+            gameObject.GetComponent<Linker>().ActivateLink("ShowCristallShop", false);
+        }
+        public void ShowGoldShop()
+        {
+            gameObject.GetComponent<Linker>().ActivateLink("ShowGoldShop", false);
+        }
+
+        public static BuyResourcesMessage Show(CurrencyType currencyType, int amount)
+        {
+            string resName = currencyType.ToString();
+            // Lookup is by enum name, so each SpriteList Name must match a CurrencyType member
+            // exactly.
+            var resSprite = Instance.SpriteList.Find( rs => rs.Name == resName);
+            if (resSprite != null)
+            {
+                resSprite.Image.gameObject.SetActive(true);
+                Instance.SetConfirmAction(() => {
+                    Instance.GetComponent<Linker>().ActivateLink(resSprite.LinkName, false);
+                });
+            }
+
+            // The Sprite overload then replaces OnConfirm with ShowCristallShop, which overrides
+            // the confirm action set just above, even for Gold.
+            return Show((Sprite)null, amount);
+        }
+        public static BuyResourcesMessage Show(Sprite resourceSprite, int amount)
+        {
+            if (resourceSprite)
+                Instance.ResourceImage.sprite = resourceSprite;
+            else
+                Instance.ResourceImage.enabled = false;
+
+            Instance.AmountText.text = amount.ToString();
+            Instance.OnConfirm = Instance.ShowCristallShop;
+            Instance.OnCancel = () => {};
+
+            Instance.transform.SetChildActivity(true);
+            Instance.StartCoroutine(Instance.ShowSlowly());
+            return Instance;
+        }
+
+        public BuyResourcesMessage SetConfirmAction(Action action)
+        {
+            OnConfirm = action;
+            return this;
+        }
+
+        public BuyResourcesMessage SetCancelAction(Action action)
+        {
+            OnCancel = action;
+            return this;
+        }
+
+        public void OnCancelButton()
+        {
+            AudioManager.Play(AudioManager.SoundType.CloseSmall);
+            StopAllCoroutines();
+            StartCoroutine(HideSlowly(() =>
+            {
+                transform.SetChildActivity(false);
+                OnCancel.SafeInvoke();
+            }));
+        }
+
+        public void OnConfirmButton()
+        {
+            StopAllCoroutines();
+            // Children are hidden and the confirm action runs before the fade. OnConfirm may open
+            // another window at once.
+            transform.SetChildActivity(false);
+            OnConfirm.SafeInvoke();
+            StartCoroutine(HideSlowly(() => { }));
+        }
+
+        #region IEndDragHandler, IDragHandler
+        public void OnEndDrag(PointerEventData eventData)
+        {
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+        }
+        #endregion
+    }
+}
