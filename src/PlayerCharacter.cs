@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValbeLia.UI;
 using ValbeLia.UI.Combat;
-using Networking.Message;
+using static Networking.Message;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Shared;
-using Shared.Character;
+using static Shared.Character;
 using System.Xml.Serialization;
 
 namespace CombatSystem

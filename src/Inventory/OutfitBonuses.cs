@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CombatSystem.Encounter;
+using static CombatSystem.Encounter;
 using Shared;
 
 namespace Inventory

@@ -4,7 +4,7 @@ using CombatSystem;
 using CombatSystem.Requirements;
 using CombatSystem.PersistentEffects;
 using CombatSystem.PersistentEffects.Combos;
-using Inventory.Potions;
+using static Inventory.Potions;
 
 namespace Shared
 {

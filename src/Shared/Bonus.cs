@@ -1,6 +1,6 @@
 using System; 
 using System.Collections.Generic; 
-using CombatSystem.Encounter; 
+using static CombatSystem.Encounter; 
  
 namespace Shared 
 { 

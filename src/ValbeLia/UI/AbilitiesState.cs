@@ -1,11 +1,10 @@
-using Networking;
-using Networking.Connection;
-using Networking.Message;
+using Message = Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using ItemType = Inventory.Item.Type;
 using SphereType = Inventory.Spheres.SphereType;
 using CharacterTypes = Shared.CharacterTypes;
 using Attributes = Shared.Character.FighterAttributes;

@@ -1,6 +1,6 @@
-using Networking.Connection;
-using Networking.Message;
-using Shared.Character;
+using static Networking.Connection;
+using static Networking.Message;
+using static Shared.Character;
 using UnityEngine;
 using UnityEngine.UI;
 

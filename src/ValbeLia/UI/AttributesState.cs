@@ -1,11 +1,12 @@
-using Inventory.Runes;
+using static Inventory.Runes;
 using Networking;
-using Networking.Message;
+using static Networking.Message;
+using Character = Networking.Message.Character;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Shared;
-using Shared.Character;
+using static Shared.Character;
 using ValbeLia.UI.Inventory;
 
 namespace ValbeLia.UI

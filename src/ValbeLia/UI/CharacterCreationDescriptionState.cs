@@ -1,5 +1,6 @@
 using Networking;
-using Networking.Message;
+using static Networking.Message;
+using Character = Networking.Message.Character;
 using Shared;
 using System;
 using UnityEngine;

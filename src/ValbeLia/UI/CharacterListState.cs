@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 using Networking;
-using Networking.Message;
+using static Networking.Message;
 
 using Shared;
 using Character = Networking.Message.Character;

@@ -1,14 +1,13 @@
 using Networking;
-using Networking.Message;
+using static Networking.Message;
 using System.Collections;
 using System.Collections.Generic;
 using CombatSystem;
-using CombatSystem.Encounter;
+using static CombatSystem.Encounter;
 using Shared;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UI;
 
 namespace ValbeLia.UI
 {

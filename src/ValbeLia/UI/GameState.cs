@@ -2,10 +2,9 @@ using System;
 using System.Collections;
 using CombatSystem;
 using ValbeLia.UI.Combat;
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
-using Client = Networking.Connection.Client;
 
 namespace ValbeLia.UI
 {

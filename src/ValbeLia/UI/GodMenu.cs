@@ -1,7 +1,7 @@
 using Consolation;
-using Inventory.Chests;
-using Networking.Connection;
-using Networking.Message;
+using static Inventory.Chests;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
 using UnityEngine.UI;
 

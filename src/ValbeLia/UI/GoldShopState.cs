@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

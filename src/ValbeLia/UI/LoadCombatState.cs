@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
-using CombatSystem.Encounter;
-using Networking.Connection;
-using Networking.Message;
-using Shared.Character;
-using Shared.Character.Inventory;
+using static CombatSystem.Encounter;
+using static Networking.Connection;
+using static Networking.Message;
+using static Shared.Character;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;

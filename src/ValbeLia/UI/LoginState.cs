@@ -1,7 +1,7 @@
 using UnityEngine;
 using Shared;
-using Networking.Message;
-using Networking.Connection;
+using static Networking.Message;
+using static Networking.Connection;
 using ValbeLia.Loading;
 
 namespace ValbeLia.UI

@@ -1,9 +1,8 @@
 using System.Collections;
-using CombatSystem.Encounter;
-using Networking.Connection;
-using Networking.Message;
-using Shared.Character;
-using Shared.Character.Inventory;
+using static CombatSystem.Encounter;
+using static Networking.Connection;
+using static Networking.Message;
+using static Shared.Character;
 using UnityEngine.UI;
 using UnityEngine;
 

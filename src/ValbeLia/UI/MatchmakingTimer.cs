@@ -1,9 +1,9 @@
 using System.Collections;
-using CombatSystem.Encounter;
-using Networking.Message;
+using static CombatSystem.Encounter;
+using static Networking.Message;
 using UnityEngine.UI;
 using UnityEngine;
-using Networking.Connection;
+using static Networking.Connection;
 
 namespace ValbeLia.UI
 {
@@ -165,9 +165,9 @@ namespace ValbeLia.UI
             }
         }
 
-        void OnCombat(Combat message)
+        void OnCombat(Networking.Message.Combat message)
         {
-            if (message.OpCode == Combat.OperationCodes.Start)
+            if (message.OpCode == Networking.Message.Combat.OperationCodes.Start)
             {
                 // Once combat starts, cancelling is no longer offered.
                 cancelButton.interactable = false;

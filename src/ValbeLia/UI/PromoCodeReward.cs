@@ -1,5 +1,5 @@
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
 using UnityEngine.UI;
 

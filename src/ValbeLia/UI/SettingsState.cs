@@ -1,5 +1,5 @@
 using System;
-using Networking.Message;
+using static Networking.Message;
 using UnityEngine;
 
 using PlayerPrefs = UnityEngine.PlayerPrefs;

@@ -1,7 +1,7 @@
 using System.Collections;
 using CombatSystem;
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using CombatSystem;
-using CombatSystem.Encounter;
+using static CombatSystem.Encounter;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

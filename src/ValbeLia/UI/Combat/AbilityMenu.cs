@@ -1,6 +1,6 @@
 using CombatSystem;
-using CombatSystem.Encounter;
-using ValbeLia.Networking;
+using static CombatSystem.Encounter;
+using Networking;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,8 +5,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using CombatSystem;
-using CombatSystem.Encounter;
-using Networking.Message;
+using static CombatSystem.Encounter;
+using static Networking.Message;
 using ValbeLia.UI;
 
 namespace ValbeLia.UI.Combat

@@ -1,11 +1,10 @@
 using System.Collections;
-using Inventory.Chests;
+using static Inventory.Chests;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using System;
-using ValbeLia.Static;
 
 namespace ValbeLia.UI.Inventory
 {

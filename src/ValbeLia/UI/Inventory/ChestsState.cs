@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Networking.Message;
+using static Networking.Message;
 using Inventory;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Inventory;
-using Inventory.Runes;
+using static Inventory.Runes;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 using Inventory;
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Inventory;
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using UnityEngine;
 using UnityEngine.UI;
 

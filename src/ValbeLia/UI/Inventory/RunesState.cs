@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using Networking.Connection;
-using Networking.Message;
+using static Networking.Connection;
+using static Networking.Message;
 using Inventory;
 
 namespace ValbeLia.UI.Inventory
