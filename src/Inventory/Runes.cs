@@ -132,7 +132,7 @@ namespace Inventory
                 }
             }
 
-            public List<string> GetBonusStrings(bool showPositivePlus, int digits = 1)
+            public List<string> GetBonusStrings(bool showPositivePlus = false, int digits = 1)
             {
                 var bonusStrings = new List<string>();
                 for (int i = 0; i < Bonuses.Count; i++)

@@ -1228,7 +1228,7 @@ namespace Shared
         // Seed mixes a hash of the name with the level, so the same name and level always give the
         // same attributes, while different names at one level spread differently. Kept in 0..4096
         // by the modulus.
-        int seed = (CombatSystem.AbilityList.MyHashCode(playerName) + fighterLevel)%4097;
+        int seed = (Shared.AbilityList.MyHashCode(playerName) + fighterLevel)%4097;
         int modulus = 4;
         Func<int> rand = () =>
         {

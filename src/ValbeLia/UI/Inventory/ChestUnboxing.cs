@@ -122,7 +122,7 @@ namespace ValbeLia.UI.Inventory
                 {
                     // PotionTypes is indexed by the same position, so it must be at least as long
                     // as PotionCounts.
-                    if (reward.PotionCounts[i] > 0 && reward.PotionTypes[i] != Potions.PotionTypes.None)
+                    if (reward.PotionCounts[i] > 0 && reward.PotionTypes[i] != global::Inventory.Potions.PotionType.None)
                     {
                         var potionCell = Instantiate(_potionEtalon);
                         potionCell.Config(reward.PotionTypes[i], reward.PotionCounts[i]);
@@ -137,7 +137,7 @@ namespace ValbeLia.UI.Inventory
                 for (int i = 0; i < reward.SphereCounts.Count; i++)
                 {
                     // SphereTypes has the same length requirement as PotionTypes.
-                    if (reward.SphereCounts[i] > 0 && reward.SphereTypes[i] != global::Inventory.Spheres.SphereTypes.None)
+                    if (reward.SphereCounts[i] > 0 && reward.SphereTypes[i] != global::Inventory.Spheres.SphereType.None)
                     {
                         var sphereCell = Instantiate(_sphereEtalon);
                         sphereCell.Config(reward.SphereTypes[i], reward.SphereCounts[i]);

@@ -1,0 +1,10 @@
+namespace CombatSystem
+{
+	public static class AI
+	{
+		public enum AIType
+		{
+			None
+		}
+	}
+}

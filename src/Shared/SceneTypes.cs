@@ -1,0 +1,10 @@
+namespace Shared
+{
+	public enum SceneTypes
+	{
+		None,
+		Forest,
+		Lava,
+		Ice
+	}
+}
