@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 public static class ExtensionMethods
 {
@@ -24,5 +25,16 @@ public static class ExtensionMethods
     {
         if (action != null)
             action.DynamicInvoke(arg);
+    }
+
+    public static void SetChildActivity(this Transform transform, bool isActive)
+    {
+        foreach (Transform child in transform)
+            child.gameObject.SetActive(isActive);
+    }
+
+    public static T Rez<T>(this T original) where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.Instantiate(original);
     }
 }

@@ -54,8 +54,8 @@ namespace ValbeLia.UI
 
       if (message.OpCode == Networking.Message.Login.OperationCodes.IncompatibleVersion)
       {
-        // Clearing the client stops further use of the connection before the app quits.
-        Client.Instance = null;
+        // Switching the connection off stops further use of it (and any reconnect) before the app quits.
+        Networking.Connection.Instance.enabled = false;
         ShowIncompatibleVersionMessage(message);
       }
 

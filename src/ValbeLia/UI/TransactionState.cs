@@ -25,7 +25,7 @@ namespace ValbeLia.UI
         /// <summary>
         /// Replaces, not adds to, any previously registered callbacks.
         /// </summary>
-        public static void ConfigFactory(string productName, int price, Action onOk, Action onCancel)
+        public static void ConfigFactory(string productName, int price, Action onOk = null, Action onCancel = null)
         {
             ProductName = productName;
             Price = price;

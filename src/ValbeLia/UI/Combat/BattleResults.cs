@@ -6,9 +6,9 @@ namespace ValbeLia.UI.Combat
     using UnityEngine.UI;
     using System.Collections;
     using System.Collections.Generic;
-    using CombatSystem.Encounter;
-    using Networking.Message;
-    using global::Inventory.Chests;
+    using static CombatSystem.Encounter;
+    using static Networking.Message;
+    using static global::Inventory.Chests;
 
     public class BattleResults : MonoBehaviour
     {

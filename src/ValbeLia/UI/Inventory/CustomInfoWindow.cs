@@ -20,7 +20,7 @@ namespace ValbeLia.UI.Inventory
 		public void Show()
 		{
 			gameObject.SetActive(true);			
-			StartCoroutine(ShowSlowly(null));
+			StartCoroutine(ShowSlowly());
 			if (CloseTimer > 0)
 			{
 				Invoke("OnOkButton", CloseTimer);

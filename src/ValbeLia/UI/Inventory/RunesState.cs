@@ -221,7 +221,7 @@ namespace ValbeLia.UI.Inventory
     public void ClearSelection(bool isAnimated)
     {
       foreach (var t in _cells)
-        t.UpdateSelection(isSelected: false, isAnimated: isAnimated);
+        t.UpdateSelection(isSelected: false, isAnimate: isAnimated);
       _selectedId = -1;
       UpdateSelection();
     }
@@ -233,7 +233,7 @@ namespace ValbeLia.UI.Inventory
         ClearSelection(isAnimated);
       }
       _selectedId = cellId;
-      _cells[_selectedId].UpdateSelection(isSelected: true, isAnimated: isAnimated);
+      _cells[_selectedId].UpdateSelection(isSelected: true, isAnimate: isAnimated);
       UpdateSelection();
     }
 
