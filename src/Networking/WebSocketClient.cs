@@ -9,7 +9,7 @@ namespace Networking
     public class WebSocketClient : Client
     {
         private static float _Timeout = 10f;
-        private static string _ServerIP = "203.0.113.10";
+        private static string _ServerIP = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "203.0.113.10";
         private static Queue<DefferedMessage> _SendQueue = new Queue<DefferedMessage>();
         private static float _MinDelayBetweenSend = 0.02f; // 50 msg per second
         private static float _SendTimePoint = 0;
