@@ -25,7 +25,7 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        static string prefsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GameClient", "PlayerPrefs.txt");
+        static string prefsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "GameClient", "PlayerPrefs.txt");
 
         public static bool UseRealTime { get; set; } = true;
         public static bool IsEditor { get; set; }

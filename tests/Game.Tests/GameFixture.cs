@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Example;
+using GameServer;
+using Networking;
+using UnityEngine;
+using ValbeLia.UI;
+using Xunit;
+
+// The engine and the game keep static state: the tests that run the game run one at a time.
+[CollectionDefinition("Game", DisableParallelization = true)]
+public class GameCollection { }
+
+// The game-server stand-in in-process on a free loopback port, and the game started as the example
+// starts it, on one device (one PlayerPrefs file); its player loop is stepped in real time.
+public sealed class GameFixture : IDisposable
+{
+	public readonly Server Server = new Server();
+	public readonly int Port;
+	// What the client and the server print; the client logs each message it sends (->>>>) and receives
+	// (<<<<-), the server each one it receives (<-) and sends (->).
+	readonly StringWriter _log = new StringWriter();
+	readonly TextWriter _console = Console.Out, _errors = Console.Error;
+	readonly string _prefs = Path.GetTempFileName();
+
+	public GameFixture(string requiredVersion = null)
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
+		var socket = new TcpListener(IPAddress.Loopback, 0);
+		socket.Start();
+		Port = ((IPEndPoint)socket.LocalEndpoint).Port;
+		socket.Stop();
+		Server.Start(Port, requiredVersion);
+		EngineHost.PlayerPrefsPath = _prefs;
+		Console.SetOut(TextWriter.Synchronized(_log));
+		Console.SetError(Console.Out);
+	}
+
+	public string Log { get { return _log.ToString(); } }
+
+	public string Screen { get { return Commands.Show(); } }
+
+	public int Count(string text) { return Regex.Matches(Log, Regex.Escape(text)).Count; }
+
+	// A start of the game; a later call is the next start on the same device. The scripts' static
+	// state that a start changes goes back to what a new process starts with.
+	public void Start()
+	{
+		EngineHost.Reset();
+		Connection.Client = new WebSocketClient();
+		LoginState.CharacterAutochoice = true;
+		LoginState.UserName = null;
+		MainState.CharacterInfo = null;
+		MainState.IsCharacterSelectionRequested = false;
+		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
+		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
+		ApplicationManager.DebugMode = true;
+		Scenes.Register();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Login");
+	}
+
+	public void Until(Func<bool> condition, float seconds = 20)
+	{
+		var end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!condition())
+		{
+			Assert.True(DateTime.UtcNow < end, "Timed out. The screen:\n" + Screen);
+			EngineHost.Step();
+			Thread.Sleep(5);
+		}
+	}
+
+	public void Dispose()
+	{
+		Server.Stop();
+		EngineHost.Reset();
+		Console.SetOut(_console);
+		Console.SetError(_errors);
+		File.Delete(_prefs);
+	}
+}
