@@ -64,8 +64,7 @@ public class CombatSceneManager : MonoBehaviour
         {
             var character = Instantiate(CharacterPrefabs.Find(c => c.CharacterType == fighter.CharacterType));
             character.CharacterUID = fighter.CombatSpecificCharacterUID;
-            character.transform.position = SpotOf(fighter).position;
-            character.transform.rotation = SpotOf(fighter).rotation;
+            PutOnSpot(character);
             character.gameObject.SetActive(true);
             charactersByID[character.CharacterUID] = character;
             CameraFollower.FollowedTransforms.Add(character.transform);
@@ -178,9 +177,11 @@ public class CombatSceneManager : MonoBehaviour
         }
     }
 
-    private Transform SpotOf(Encounter.Fighter fighter)
+    private void PutOnSpot(PlayerCharacter character)
     {
-        return fighter.UserName == LoginState.UserName ? PlayerSpot : EnemySpot;
+        var spot = character.Fighter.UserName == LoginState.UserName ? PlayerSpot : EnemySpot;
+        character.transform.position = spot.position;
+        character.transform.rotation = spot.rotation;
     }
 
     /// <summary>
@@ -191,8 +192,7 @@ public class CombatSceneManager : MonoBehaviour
         foreach (var character in Instance.charactersByID.Values)
         {
             character.ResetAction();
-            character.transform.position = Instance.SpotOf(character.Fighter).position;
-            character.transform.rotation = Instance.SpotOf(character.Fighter).rotation;
+            Instance.PutOnSpot(character);
         }
         CameraFollower.TeleportToTarget();
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -12,9 +13,9 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     public static event Action<PurchaseEventArgs> OnPurchaseConsumable;
 
     /// <summary>
-    /// In the order of the crystal shop's tabs.
+    /// The shared crystal packs from the smallest up, the order of the crystal shop's tabs.
     /// </summary>
-    private static readonly string[] ProductIds = { "crystal1", "crystal2", "crystal3", "crystal4", "crystal5" };
+    private static readonly string[] ProductIds = Shared.CristallShop.Goods.Values.OrderBy(g => g.Type).Select(g => g.ProductId).ToArray();
 
     private IStoreController _storeController;
 
