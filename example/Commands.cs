@@ -1,5 +1,6 @@
 // The typed commands, run on the player loop: click <Component>.<Method> [argument] (a method of the
-// active instance, or a Button field of it, as the scene's button would call it), type
+// active instance, or a Button field of it, as the scene's button would call it), click <GameObject>
+// (a Button of the scene that the inspector wired), type
 // <Component>.<field> <text> (an input field), show (every active screen with its texts),
 // wait <seconds>, quit.
 using System;
@@ -40,7 +41,7 @@ namespace Example
                     Application.Quit();
                     break;
                 default:
-                    Console.WriteLine("Commands: click <Component>.<Method> [argument], type <Component>.<field> <text>, show, wait <seconds>, quit");
+                    Console.WriteLine("Commands: click <Component>.<Method> [argument], click <GameObject>, type <Component>.<field> <text>, show, wait <seconds>, quit");
                     break;
             }
             return 0;
@@ -48,7 +49,9 @@ namespace Example
 
         static void Click(string target, string argument)
         {
-            var button = Field(target) as Button;
+            var button = target.Contains('.') ? Field(target) as Button
+                : UnityEngine.Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == target && b.isActiveAndEnabled)
+                ?? throw new ArgumentException("No active " + target);
             if (button != null)
             {
                 button.onClick.Invoke();

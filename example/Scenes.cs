@@ -17,10 +17,16 @@ using ValbeLia.UI.Login;
 
 namespace Example
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         // The root of the UI, kept across scene loads; its children are the screens.
         public static Transform UI;
+        // The main menu keeps its funds on top of the screens opened from it: they are its children,
+        // beside Menu, and its Linker holds their links.
+        public static MainState Main;
+        public static Linker MainLinks, MenuLinks, Links;
+        public static AttributesState Attributes;
+        public static BuyResourcesMessage BuyResources;
 
         // The characters offered on SelectCharacter: the types that have abilities, in the order of
         // their descriptions.
@@ -38,6 +44,7 @@ namespace Example
         {
             EngineHost.RegisterScene("Login", Login);
             EngineHost.RegisterScene("Menu", Menu);
+            RegisterArenas();
         }
 
         static void Login()
@@ -79,7 +86,7 @@ namespace Example
             Set(select, "_selectButtonText", Add<Text>(selectButton.transform, "Select"));
             Set(select, "_descriptionText", Multiline(select.transform, "Description"));
 
-            var main = Screen<MainState>("MainMenu", false);
+            var main = Main = Screen<MainState>("MainMenu", false);
             main.nameText = Add<Text>(main.transform, "Name");
             main.levelTextGroup = Group(main.transform, "Level");
             main.expText = Add<Text>(main.transform, "Experience");
@@ -87,15 +94,36 @@ namespace Example
             main.energyText = Add<Text>(main.transform, "Energy");
             main.goldTextGroup = Group(main.transform, "Gold");
             main.cristalsTestGroup = Group(main.transform, "Crystals");
-            Link(main.gameObject.AddComponent<Linker>(), "OnCharacterRequest", select);
-            Screen<MenuState>("Menu", true, main.transform).gameObject.AddComponent<Linker>();
+            MainLinks = main.gameObject.AddComponent<Linker>();
+            Link(MainLinks, "OnCharacterRequest", select);
+            var menuState = Screen<MenuState>("Menu", true, main.transform);
+            MenuLinks = menuState.gameObject.AddComponent<Linker>();
+            Link(MainLinks, "OnClose", menuState);
+
+            // The character's attributes: the form sits under the blur image.
+            Attributes = Screen<AttributesState>("Attributes", false, main.transform);
+            Link(MenuLinks, "Attributes", Attributes);
+            Attributes.blurImage = Add<Image>(Attributes.transform, "Blur");
+            var form = Attributes.blurImage.transform;
+            Attributes.AvatarImage = Add<Image>(form, "Avatar");
+            Attributes.ExpText = Add<Text>(form, "Experience");
+            Attributes.ExpProgressBar = Bar(form, "ExperienceBar");
+            Attributes.HealthText = Add<Text>(form, "Health");
+            Attributes.EnergyText = Add<Text>(form, "Energy");
+            Attributes.StaminaText = Add<Text>(form, "Stamina");
+            Attributes.StrengthText = Add<Text>(form, "Strength");
+            Attributes.IntellectText = Add<Text>(form, "Intellect");
+            Attributes.AgilityText = Add<Text>(form, "Agility");
+            Attributes.DefenceText = Add<Text>(form, "Defence");
+            Attributes.AttackText = Add<Text>(form, "Attack");
+            Attributes.BRText = Add<Text>(form, "BR");
 
             var description = Screen<CharacterCreationDescriptionState>("CharacterDescription", false);
             Set(description, "_titleText", Add<Text>(description.transform, "Title"));
             Set(description, "_descriptionText", Add<Text>(description.transform, "Description"));
             Set(description, "_nextState", main.GetComponent<UIState>());
 
-            var links = ui.AddComponent<Linker>();
+            var links = Links = ui.AddComponent<Linker>();
             Link(links, "SelectCharacter", select);
             Link(links, "OnAutoSelectCharacter", main);
             Link(links, "OnSelect", main);
@@ -104,6 +132,26 @@ namespace Example
             var box = Add<MessageBox>(UI, "MessageBox", typeof(Image));
             box.blurImage = Add<Image>(box.transform, "Blur");
             box.MessageText = Multiline(box.blurImage.transform, "Message");
+
+            // Asks for the missing currency: its form under the blur image is hidden until Show;
+            // a sprite per currency leads to that currency's shop.
+            BuyResources = Add<BuyResourcesMessage>(UI, "BuyResourcesMessage", typeof(Linker));
+            BuyResources.blurImage = Add<Image>(BuyResources.transform, "Blur");
+            var buyForm = BuyResources.blurImage.transform;
+            BuyResources.AmountText = Add<Text>(buyForm, "Amount");
+            BuyResources.ResourceImage = Add<Image>(buyForm, "Resource");
+            BuyResources.SpriteList = new List<BuyResourcesMessage.ResourceSprite>
+            {
+                new BuyResourcesMessage.ResourceSprite { Name = "Cristalls", Image = Add<Image>(buyForm, "Cristalls"), LinkName = "ShowCristallShop" },
+                new BuyResourcesMessage.ResourceSprite { Name = "Gold", Image = Add<Image>(buyForm, "Gold"), LinkName = "ShowGoldShop" }
+            };
+            BuyResources.transform.SetChildActivity(false);
+
+            Characters();
+            Inventory();
+            Shops();
+            Rating();
+            Combat();
 
             Add<Text>(Node("Tooltip", UI, typeof(Tooltip)), "Text");
             var connection = Add<Connection>(UI, "Connection");

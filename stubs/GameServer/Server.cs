@@ -14,7 +14,7 @@ using Info = Shared.Character.Info;
 
 namespace GameServer
 {
-    public class Account
+    public partial class Account
     {
         public string Name;
         public int Gold = Server.StartGold;

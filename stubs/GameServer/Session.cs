@@ -13,7 +13,7 @@ using Info = Shared.Character.Info;
 
 namespace GameServer
 {
-    class Session
+    partial class Session
     {
         private readonly Server _server;
         private readonly WebSocket _socket;
@@ -28,6 +28,11 @@ namespace GameServer
             _socket = socket;
             _events.LoginEvent += OnLogin;
             _events.CharacterEvent += OnCharacter;
+            CharacterEvents();
+            InventoryEvents();
+            ShopEvents();
+            RatingEvents();
+            CombatEvents();
         }
 
         public async Task Run()

@@ -1,0 +1,16 @@
+// The screens of matchmaking and combat.
+using UnityEngine;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        static void Combat()
+        {
+        }
+
+        static void RegisterArenas()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// The screens of the inventory: outfit, potions, runes, chests and spheres.
+using UnityEngine;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        static void Inventory()
+        {
+        }
+    }
+}
