@@ -101,8 +101,9 @@ namespace Example
             Link(MainLinks, "OnClose", menuState);
 
             // The character's attributes: the form sits under the blur image.
-            Attributes = Screen<AttributesState>("Attributes", false, main.transform);
+            Attributes = ScreenPrefab<AttributesState>("Attributes", main.transform);
             Link(MenuLinks, "Attributes", Attributes);
+            Link(Attributes.transform.parent.GetComponent<Linker>(), "OnClose", menuState);
             Attributes.blurImage = Add<Image>(Attributes.transform, "Blur");
             var form = Attributes.blurImage.transform;
             Attributes.AvatarImage = Add<Image>(form, "Avatar");
@@ -199,6 +200,18 @@ namespace Example
             return screen;
         }
 
+        // A screen that starts anew on each visit: a UIState with the Linker of the screen's links,
+        // holding the screen as its prefab, which each activation instantiates.
+        static T ScreenPrefab<T>(string name, Transform parent) where T : Component
+        {
+            var state = Node(name, parent, typeof(UIState), typeof(Linker));
+            state.gameObject.SetActive(false);
+            var screen = Add<T>(state, name);
+            screen.gameObject.SetActive(false);
+            state.GetComponent<UIState>().Prefab = screen.gameObject;
+            return screen;
+        }
+
         static GameObject Overlay(string name)
         {
             var overlay = Node(name, UI, typeof(Image)).gameObject;
@@ -230,9 +243,10 @@ namespace Example
             return text;
         }
 
+        // A link to the states of the given screens (a prefab's: its state).
         static void Link(Linker linker, string name, params Component[] states)
         {
-            linker.Links.Add(new Linker.Link { Name = name, States = states.Select(s => s.GetComponent<UIState>()).ToList() });
+            linker.Links.Add(new Linker.Link { Name = name, States = states.Select(s => s.GetComponent<UIState>() ?? s.transform.parent.GetComponent<UIState>()).ToList() });
         }
 
         // A serialized field, set as Unity's scene loading sets it, private or not.

@@ -10,6 +10,13 @@ public class UIState : MonoBehaviour
     public event Action ActivateEvent;
     public event Action DeactivateEvent;
 
+    /// <summary>
+    /// Set for a screen that starts anew on each visit (its scripts show it in Start): every
+    /// activation shows a new instance of it as this state's child, and the one before is destroyed.
+    /// </summary>
+    public GameObject Prefab;
+    private GameObject _instance;
+
     public bool Active { get { return gameObject.activeInHierarchy; } }
 
     /// <summary>
@@ -42,7 +49,17 @@ public class UIState : MonoBehaviour
             }
         }
 
+        if (_instance)
+        {
+            _instance.SetActive(false);
+            Destroy(_instance);
+        }
         gameObject.SetActive(true);
+        if (Prefab)
+        {
+            _instance = Instantiate(Prefab, transform);
+            _instance.SetActive(true);
+        }
         ActivateEvent.SafeInvoke();
     }
 }
