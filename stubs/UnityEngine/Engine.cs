@@ -256,7 +256,16 @@ namespace UnityEngine
             object mapped;
             if (v == null) return null;
             if (v is Object) return map.TryGetValue(v, out mapped) ? mapped : v;
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType(), true);
+            if (v is Events.UnityEventBase)
+            {
+                // Runtime listeners stay behind; persistent ones call the copy of their target.
+                var copied = (Events.UnityEventBase)Activator.CreateInstance(v.GetType(), true);
+                foreach (var call in ((Events.UnityEventBase)v).persistent)
+                    copied.persistent.Add(new KeyValuePair<Delegate, object[]>(call.Key.Target is Object && map.ContainsKey(call.Key.Target)
+                        ? Delegate.CreateDelegate(call.Key.GetType(), map[call.Key.Target], call.Key.Method) : call.Key,
+                        Array.ConvertAll(call.Value, a => CopyValue(a, map))));
+                return copied;
+            }
             var list = v as IList;
             if (list == null || !(v is Array || v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))) return v;
             IList copy = v is Array ? Array.CreateInstance(v.GetType().GetElementType(), list.Count) : (IList)Activator.CreateInstance(v.GetType());

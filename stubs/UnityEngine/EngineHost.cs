@@ -19,6 +19,7 @@
 // - Reset(): destroys every object and clears the engine's state (scenes, clips, time, queue, flags);
 //   PlayerPrefsPath stays and its values are reread.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -46,6 +47,12 @@ namespace UnityEngine
         public static void RegisterClip(string state, float length, params string[] events)
         {
             Engine.clips[state] = new Engine.ClipData { length = length, events = events };
+        }
+
+        // A listener wired as the inspector wires it: a method of a scene object, with its arguments.
+        public static void AddPersistentListener(Events.UnityEventBase unityEvent, Delegate call, params object[] args)
+        {
+            unityEvent.persistent.Add(new KeyValuePair<Delegate, object[]>(call, args));
         }
 
         public static void Step() { Engine.Frame(UseRealTime ? 0 : 1 / 60.0); }

@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: UnityEvent with runtime listeners.
+// Part of the Unity engine stand-in: UnityEvent with runtime listeners, and the listeners that the
+// scene wires as Unity's inspector does (persistent: an instance copies them onto its own objects).
 using System;
 using System.Collections.Generic;
 
@@ -10,18 +11,24 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<Delegate> listeners = new List<Delegate>();
+        internal List<KeyValuePair<Delegate, object[]>> persistent = new List<KeyValuePair<Delegate, object[]>>();
         public void RemoveAllListeners() { listeners.Clear(); }
+
+        protected void InvokePersistent()
+        {
+            foreach (var call in persistent.ToArray()) call.Key.DynamicInvoke(call.Value);
+        }
     }
 
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
+        public void Invoke() { InvokePersistent(); foreach (UnityAction call in listeners.ToArray()) call(); }
     }
 
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(); foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
     }
 }
