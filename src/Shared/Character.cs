@@ -198,25 +198,25 @@ namespace Shared
       /// <summary>
       /// Endurance, resilience
       /// </summary>
-      [DefaultValue(100)]
+      [DefaultValue(0)]
       public int Stamina;
 
       /// <summary>
       /// Stability, persistence
       /// </summary>
-      [DefaultValue(100)]
+      [DefaultValue(0)]
       public int Strength;
       
       /// <summary>
       /// Wisdom, understanding
       /// </summary>
-      [DefaultValue(100)]
+      [DefaultValue(0)]
       public int Intellect;
 
       /// <summary>
       /// Swiftness
       /// </summary>
-      [DefaultValue(100)]
+      [DefaultValue(0)]
       public int Agility;
 
       /// <summary>

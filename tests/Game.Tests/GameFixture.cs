@@ -60,6 +60,8 @@ public sealed class GameFixture : IDisposable
 		MainState.IsCharacterSelectionRequested = false;
 		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		AttributesState.SetVisibleState(false);
+		AttributesOldState.CharacterAttributes = null;
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();
