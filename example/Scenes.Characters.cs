@@ -9,8 +9,7 @@ namespace Example
 {
     public static partial class Scenes
     {
-        // Built beside the attributes screen under the main menu. The combo and character list
-        // screens sit in containers of their own, whose Linkers hold their OnCancel and OnOk.
+        // Built beside the attributes screen under the main menu; each screen's Linker holds its links.
         static void Characters()
         {
             var main = Main.transform;
@@ -23,17 +22,18 @@ namespace Example
             old.AgilityText = Add<Text>(old.transform, "Agility");
             old.FreePointsText = Add<Text>(old.transform, "FreePoints");
             old.AdditionalValuesText = Add<Text>(old.transform, "AdditionalValues");
+            var attributes = Attributes.transform.parent;
             var open = Add<Button>(Attributes.blurImage.transform, "AttributesOld");
-            open.onClick.AddListener(() => old.GetComponent<UIState>().Activate(false));
+            EngineHost.AddPersistentListener(open.onClick, (System.Action<bool>)old.GetComponent<UIState>().Activate, false);
             var back = Add<Button>(old.transform, "Attributes");
-            back.onClick.AddListener(() => Attributes.GetComponent<UIState>().Activate(false));
+            back.onClick.AddListener(() => attributes.GetComponent<UIState>().Activate(false));
 
             // The abilities: one of three panels shows the effects, by the kind of ability.
-            var abilities = Screen<AbilitiesState>("Abilities", false, main);
+            var abilities = ScreenPrefab<AbilitiesState>("Abilities", main);
             abilities.blurImage = Add<Image>(abilities.transform, "Blur");
             var form = abilities.blurImage.transform;
             var slider = Add<Slider>(form, "AbilitySlider");
-            slider.onValueChanged.AddListener(value => abilities.OnSliderChanged());
+            EngineHost.AddPersistentListener(slider.onValueChanged, (System.Action)abilities.OnSliderChanged);
             Set(abilities, "_abilitySlider", slider);
             Set(abilities, "_headerText", Add<Text>(form, "Header"));
             Set(abilities, "_abilityImage", Add<Image>(form, "Ability"));
@@ -63,14 +63,12 @@ namespace Example
 
             // The combos and the dialog their upgrade opens. The slider runs over a character's
             // nine combos; each of the three abilities shows its icon in a combo item.
-            var combos = Node("Combos", main, typeof(UIState), typeof(Linker));
-            combos.gameObject.SetActive(false);
-            var combo = Screen<ComboState>("Combo", false, combos);
+            var combo = ScreenPrefab<ComboState>("Combo", main);
             var comboBlur = Add<Image>(combo.transform, "Blur");
             Set(combo, "blurImage", comboBlur);
             var comboSlider = Add<Slider>(comboBlur.transform, "ComboSlider");
             comboSlider.maxValue = 8;
-            comboSlider.onValueChanged.AddListener(value => combo.OnSliderChanged());
+            EngineHost.AddPersistentListener(comboSlider.onValueChanged, (System.Action)combo.OnSliderChanged);
             Set(combo, "_abilitySlider", comboSlider);
             Set(combo, "_headerText", Add<Text>(comboBlur.transform, "Header"));
             for (int i = 0; i < 3; i++)
@@ -84,22 +82,19 @@ namespace Example
             Set(combo, "_debuffImage", Add<Image>(comboBlur.transform, "Effect"));
             Set(combo, "_indentText", Multiline(comboBlur.transform, "Indent"));
             Set(combo, "_debuffText", Multiline(comboBlur.transform, "Effects"));
-            var transaction = Screen<TransactionState>("Transaction", false, combos);
+            var transaction = ScreenPrefab<TransactionState>("Transaction", main);
             transaction.blurImage = Add<Image>(transaction.transform, "Blur");
             transaction.ActionText = Add<Text>(transaction.blurImage.transform, "Action");
             transaction.PriceText = Add<Text>(transaction.blurImage.transform, "Price");
             transaction.OkButton = Add<Button>(transaction.blurImage.transform, "Ok");
             transaction.CancelButton = Add<Button>(transaction.blurImage.transform, "Cancel");
-            var comboLinks = combos.GetComponent<Linker>();
-            Link(comboLinks, "OnBack", Attributes);
-            Link(comboLinks, "OnUpgrade", transaction);
-            Link(comboLinks, "OnCancel", combo);
-            Link(comboLinks, "OnOk", combo);
+            Link(LinkerOf(combo), "OnBack", Attributes);
+            Link(LinkerOf(combo), "OnUpgrade", transaction);
+            Link(LinkerOf(transaction), "OnCancel", combo);
+            Link(LinkerOf(transaction), "OnOk", combo);
 
             // The character list: a marker per character, its second child lit for the one shown.
-            var characters = Node("Characters", main, typeof(UIState), typeof(Linker));
-            characters.gameObject.SetActive(false);
-            var list = Screen<CharacterListState>("CharacterList", false, characters);
+            var list = ScreenPrefab<CharacterListState>("CharacterList", main);
             var markers = Node("Markers", list.transform);
             foreach (var type in Playable)
             {
@@ -117,14 +112,13 @@ namespace Example
             Set(list, "_buyPriceText", Add<Text>(buyButton.transform, "Price"));
             Set(list, "_cancelButton", Add<Button>(list.transform, "CancelButton"));
             Set(list, "_descriptionText", Multiline(list.transform, "Description"));
-            var listLinks = characters.GetComponent<Linker>();
-            Link(listLinks, "OnSelect", MenuLinks);
-            Link(listLinks, "OnCancel", Attributes);
+            Link(LinkerOf(list), "OnSelect", MenuLinks);
+            Link(LinkerOf(list), "OnCancel", Attributes);
 
-            Link(MainLinks, "OnAbilities", abilities);
-            Link(MainLinks, "OnBack", Attributes);
-            Link(MainLinks, "OnCombo", combos, combo);
-            Link(MainLinks, "OnChangeCharacter", characters, list);
+            Link(LinkerOf(Attributes), "OnAbilities", abilities);
+            Link(LinkerOf(Attributes), "OnCombo", combo);
+            Link(LinkerOf(Attributes), "OnChangeCharacter", list);
+            Link(LinkerOf(abilities), "OnBack", Attributes);
         }
 
         // A panel of a screen: a UIState, one shown at a time.

@@ -103,7 +103,7 @@ namespace Example
             // The character's attributes: the form sits under the blur image.
             Attributes = ScreenPrefab<AttributesState>("Attributes", main.transform);
             Link(MenuLinks, "Attributes", Attributes);
-            Link(Attributes.transform.parent.GetComponent<Linker>(), "OnClose", menuState);
+            Link(LinkerOf(Attributes), "OnClose", menuState);
             Attributes.blurImage = Add<Image>(Attributes.transform, "Blur");
             var form = Attributes.blurImage.transform;
             Attributes.AvatarImage = Add<Image>(form, "Avatar");
@@ -210,6 +210,12 @@ namespace Example
             screen.gameObject.SetActive(false);
             state.GetComponent<UIState>().Prefab = screen.gameObject;
             return screen;
+        }
+
+        // The Linker that a prefab's screen activates its links on: its state's.
+        static Linker LinkerOf(Component screen)
+        {
+            return screen.transform.parent.GetComponent<Linker>();
         }
 
         static GameObject Overlay(string name)

@@ -162,6 +162,9 @@ public class CharacterTests
 
 		Commands.Run("click AbilitiesState.OnBackButton");
 		game.Until(() => game.Screen.Contains("Stamina: ") && !game.Screen.Contains("Header: "));
+		// A second visit starts the screen anew.
+		Commands.Run("click AttributesState.OnAbilitiesButton");
+		game.Until(() => game.Screen.Contains("Header: " + first.Title + "\n"));
 	}
 
 	[Fact]

@@ -201,8 +201,6 @@ namespace ValbeLia.UI
         {
             _iconFadeLength = IconFadeLengthStart;
             Connection.Client.EventSystem.CharacterEvent += OnCharacter;
-            // A list that arrived while the screen was closed is shown when it opens again.
-            UpdateUI(_lastActive);
         }
 
         void OnDisable()
