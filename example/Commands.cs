@@ -1,6 +1,7 @@
 // The typed commands, run on the player loop: click <Component>.<Method> [argument] (a method of the
-// active instance, or a Button field of it, as the scene's button would call it), click <GameObject>
-// (a Button of the scene that the inspector wired), type
+// active instance, or a Button field of it, as the scene's button would call it; a Toggle field
+// flips, a Slider field moves to the argument), click <GameObject>
+// (a Button of the scene that the inspector wired; a disabled one refuses), type
 // <Component>.<field> <text> (an input field), show (every active screen with its texts),
 // wait <seconds>, quit.
 using System;
@@ -49,9 +50,22 @@ namespace Example
 
         static void Click(string target, string argument)
         {
-            var button = target.Contains('.') ? Field(target) as Button
+            var field = target.Contains('.') ? Field(target) : null;
+            if (field is Toggle toggle)
+            {
+                toggle.isOn = !toggle.isOn;
+                return;
+            }
+            if (field is Slider slider)
+            {
+                slider.value = float.Parse(argument, CultureInfo.InvariantCulture);
+                return;
+            }
+            var button = target.Contains('.') ? field as Button
                 : UnityEngine.Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == target && b.isActiveAndEnabled)
                 ?? throw new ArgumentException("No active " + target);
+            if (!target.Contains('.') && !button.interactable)
+                throw new ArgumentException(target + " is disabled");
             if (button != null)
             {
                 button.onClick.Invoke();
@@ -117,6 +131,15 @@ namespace Example
                     screen.AppendLine("  " + child.name + ": " + text.text.Replace("\n", "\n    "));
                 if (bar != null)
                     screen.AppendLine("  " + child.name + ": " + Mathf.RoundToInt(bar.Value * 100) + "%");
+                var toggle = child.GetComponent<Toggle>();
+                if (toggle != null)
+                    screen.AppendLine("  " + child.name + ": " + (toggle.isOn ? "on" : "off"));
+                var slider = child.GetComponent<Slider>();
+                if (slider != null)
+                    screen.AppendLine("  " + child.name + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+                var input = child.GetComponent<InputField>();
+                if (input != null)
+                    screen.AppendLine("  " + child.name + ": " + input.text);
                 // A multiline text's lines repeat its text.
                 if (child.GetComponent<CustomMultilineText>() == null)
                     Texts(child, screen);

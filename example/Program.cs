@@ -3,6 +3,7 @@
 // Usage: Example [--port N] [--editor]. GAME_SERVER_HOST points the client at the server.
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Threading;
 using Networking;
 using UnityEngine;
@@ -17,6 +18,9 @@ namespace Example
             if (port >= 0)
                 NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)int.Parse(args[port + 1]);
             EngineHost.IsEditor = Array.IndexOf(args, "--editor") >= 0;
+            // The editor keeps its own PlayerPrefs, apart from the player's.
+            if (EngineHost.IsEditor)
+                EngineHost.PlayerPrefsPath = Path.Combine(Path.GetDirectoryName(EngineHost.PlayerPrefsPath), "EditorPlayerPrefs.txt");
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene("Login");
 

@@ -60,6 +60,14 @@ public sealed class GameFixture : IDisposable
 		MainState.IsCharacterSelectionRequested = false;
 		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		foreach (var field in new[] { "_RaitingData", "_PlayerRaiting" })
+			typeof(RaitingState).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(RaitingState).GetField("_LastRequestTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+		typeof(RaitingState).GetField("_CombatCount", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 100);
+		foreach (var field in new[] { "_isSoundsOn", "_isMusicOn" })
+			typeof(SettingsState).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(AudioManager).GetField("_isSoundsOn", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+		QualitySettings.SetQualityLevel(0);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();
