@@ -5,7 +5,8 @@ using UnityEngine.Purchasing;
 
 /// <summary>
 /// Buys the crystal packs through the store. A completed purchase is handed to
-/// OnPurchaseConsumable; the server checks its receipt before anything is credited.
+/// OnPurchaseConsumable; the server checks its receipt before anything is credited. A failed
+/// one is told to the player.
 /// </summary>
 public class PurchaseManager : MonoBehaviour, IStoreListener
 {
@@ -52,5 +53,6 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
         Debug.LogWarning("PurchaseManager: " + product.definition.id + " failed: " + failureReason);
+        ValbeLia.UI.MessageBox.Show("Покупка не состоялась: оплата не прошла.");
     }
 }

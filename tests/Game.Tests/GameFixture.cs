@@ -60,6 +60,7 @@ public sealed class GameFixture : IDisposable
 		MainState.IsCharacterSelectionRequested = false;
 		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(PurchaseManager).GetField("OnPurchaseConsumable", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();
