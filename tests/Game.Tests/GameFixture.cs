@@ -26,6 +26,8 @@ public sealed class GameFixture : IDisposable
 	// What the client and the server print; the client logs each message it sends (->>>>) and receives
 	// (<<<<-), the server each one it receives (<-) and sends (->).
 	readonly StringWriter _log = new StringWriter();
+	// Its writes lock it, so Log reads under the same lock.
+	readonly TextWriter _out;
 	readonly TextWriter _console = Console.Out, _errors = Console.Error;
 	readonly string _prefs = Path.GetTempFileName();
 
@@ -38,11 +40,11 @@ public sealed class GameFixture : IDisposable
 		socket.Stop();
 		Server.Start(Port, requiredVersion);
 		EngineHost.PlayerPrefsPath = _prefs;
-		Console.SetOut(TextWriter.Synchronized(_log));
+		Console.SetOut(_out = TextWriter.Synchronized(_log));
 		Console.SetError(Console.Out);
 	}
 
-	public string Log { get { return _log.ToString(); } }
+	public string Log { get { lock (_out) return _log.ToString(); } }
 
 	public string Screen { get { return Commands.Show(); } }
 
@@ -70,6 +72,7 @@ public sealed class GameFixture : IDisposable
 			typeof(SettingsState).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		typeof(AudioManager).GetField("_isSoundsOn", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
 		QualitySettings.SetQualityLevel(0);
+		typeof(PurchaseManager).GetField("OnPurchaseConsumable", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();
