@@ -60,6 +60,7 @@ public sealed class GameFixture : IDisposable
 		LoginState.UserName = null;
 		MainState.CharacterInfo = null;
 		MainState.IsCharacterSelectionRequested = false;
+		SceneManager.IsFadeOutEnabled = true;
 		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		AttributesState.SetVisibleState(false);
