@@ -1,6 +1,6 @@
 // The typed commands, run on the player loop: click <Component>.<Method> [argument] (a method of the
 // active instance, or a Button field of it, as the scene's button would call it), click <GameObject>
-// (a Button of the scene that the inspector wired), type
+// (a Button of the scene that the inspector wired; a Toggle, the n-th of that name), type
 // <Component>.<field> <text> (an input field), show (every active screen with its texts),
 // wait <seconds>, quit.
 using System;
@@ -49,6 +49,17 @@ namespace Example
 
         static void Click(string target, string argument)
         {
+            // A toggle flips as a tap flips it, unless it is off limits; of toggles with one name,
+            // the argument picks the n-th.
+            var toggles = target.Contains('.') ? new Toggle[0]
+                : UnityEngine.Object.FindObjectsOfType<Toggle>().Where(t => t.name == target && t.isActiveAndEnabled).ToArray();
+            if (toggles.Length > 0)
+            {
+                var toggle = toggles[argument == null ? toggles.Length - 1 : int.Parse(argument) - 1];
+                if (toggle.interactable)
+                    toggle.isOn = !toggle.isOn;
+                return;
+            }
             var button = target.Contains('.') ? Field(target) as Button
                 : UnityEngine.Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == target && b.isActiveAndEnabled)
                 ?? throw new ArgumentException("No active " + target);

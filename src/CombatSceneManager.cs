@@ -73,8 +73,8 @@ public class CombatSceneManager : MonoBehaviour
         Client.Send(new Combat { OpCode = Combat.OperationCodes.Ready }, false);
 
         // The combat UI comes up behind the fader only after the first callback, so nothing is
-        // played before it.
-        while (!GameState.Instance || !GameState.Instance.gameObject.activeInHierarchy)
+        // played before its panels are on.
+        while (!GameState.Instance || !GameState.Instance.PlayerStatus.isActiveAndEnabled)
         {
             yield return null;
         }

@@ -19,6 +19,8 @@ namespace GameServer
         private readonly WebSocket _socket;
         private readonly MessageEventSystem _events = new MessageEventSystem();
         private readonly List<string> _outbox = new List<string>();
+        private readonly SemaphoreSlim _queued = new SemaphoreSlim(0);
+        private bool _ended;
         private Account _account;
         private Info _character;
 
@@ -37,20 +39,22 @@ namespace GameServer
 
         public async Task Run()
         {
-            Send(new Message.Login { OpCode = Message.Login.OperationCodes.Request });
+            var sending = Flush();
+            lock (_server.Accounts)
+                Send(new Message.Login { OpCode = Message.Login.OperationCodes.Request });
             var buffer = new byte[8192];
             var text = new MemoryStream();
             try
             {
                 while (true)
                 {
-                    foreach (var xml in _outbox)
-                        await _socket.SendAsync(Encoding.UTF8.GetBytes(xml), WebSocketMessageType.Text, true, CancellationToken.None);
-                    _outbox.Clear();
-
                     var result = await _socket.ReceiveAsync(buffer, CancellationToken.None);
                     if (result.MessageType == WebSocketMessageType.Close)
                     {
+                        lock (_server.Accounts)
+                            _ended = true;
+                        _queued.Release();
+                        await sending;
                         await _socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
                         return;
                     }
@@ -70,14 +74,51 @@ namespace GameServer
             {
                 Console.WriteLine("Connection ended: " + e.Message);
             }
+            finally
+            {
+                lock (_server.Accounts)
+                {
+                    _ended = true;
+                    Unschedule();
+                }
+                _queued.Release();
+            }
         }
 
-        // Queued under the accounts lock, written to the socket in order after the handler returns.
+        // Writes the queued messages to the socket in order, as soon as they are queued: after a
+        // handler, or when the server sends on its own (the opponent's moves, a turn's time-out).
+        private async Task Flush()
+        {
+            try
+            {
+                while (true)
+                {
+                    await _queued.WaitAsync();
+                    string[] queued;
+                    lock (_server.Accounts)
+                    {
+                        queued = _outbox.ToArray();
+                        _outbox.Clear();
+                        if (queued.Length == 0 && _ended)
+                            return;
+                    }
+                    foreach (var xml in queued)
+                        await _socket.SendAsync(Encoding.UTF8.GetBytes(xml), WebSocketMessageType.Text, true, CancellationToken.None);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Sending ended: " + e.Message);
+            }
+        }
+
+        // Queued under the accounts lock and written to the socket in order.
         private void Send(Message message)
         {
             string xml = message.XML;
             Console.WriteLine("-> " + xml);
             _outbox.Add(xml);
+            _queued.Release();
         }
 
         private void OnLogin(Message.Login message)

@@ -60,6 +60,14 @@ public sealed class GameFixture : IDisposable
 		MainState.IsCharacterSelectionRequested = false;
 		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		CombatSystem.Encounter.CurrentEncounter = null;
+		CombatSceneManager.CombatCallbackQue.Clear();
+		CombatSceneManager.IsEventExecuting = false;
+		foreach (var handler in new[] { "CombatCallbackSequencedEvent", "EndTurnSequencedEvent" })
+			typeof(CombatSceneManager).GetField(handler, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		CameraFollower.FollowedTransforms.Clear();
+		foreach (var selected in new[] { "_selectedAbility", "_selectedPotion" })
+			typeof(ValbeLia.UI.Combat.AbilityMenu).GetField(selected, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();

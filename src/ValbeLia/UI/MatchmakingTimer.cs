@@ -64,9 +64,9 @@ namespace ValbeLia.UI
                 while (true)
                 {
                     yield return new WaitForSeconds(0.1f);
-                    // Whole seconds elapsed, sampled every 0.1 s of real time; nothing in the
-                    // shown code reads this value.
+                    // Whole seconds elapsed, sampled every 0.1 s of real time.
                     timer = (int)(Time.realtimeSinceStartup - startTimer);
+                    timerText.text = timer.ToString();
                 }
             }
         }
