@@ -1,7 +1,7 @@
 // The typed commands, run on the player loop: click <Component>.<Method> [argument] (a method of the
 // active instance, or a Button field of it, as the scene's button would call it; a Toggle field
-// flips, a Slider field moves to the argument), click <GameObject>
-// (a Button of the scene that the inspector wired; a disabled one refuses), type
+// flips, a Slider field moves to the argument), click <GameObject> [n] (a Button of the scene that
+// the inspector wired, a disabled one refuses; or a Toggle, the n-th of that name), type
 // <Component>.<field> <text> (an input field), show (every active screen with its texts),
 // wait <seconds>, quit.
 using System;
@@ -59,6 +59,17 @@ namespace Example
             if (field is Slider slider)
             {
                 slider.value = float.Parse(argument, CultureInfo.InvariantCulture);
+                return;
+            }
+            // A toggle flips as a tap flips it, unless it is off limits; of toggles with one name,
+            // the argument picks the n-th.
+            var toggles = target.Contains('.') ? new Toggle[0]
+                : UnityEngine.Object.FindObjectsOfType<Toggle>().Where(t => t.name == target && t.isActiveAndEnabled).ToArray();
+            if (toggles.Length > 0)
+            {
+                var named = toggles[argument == null ? toggles.Length - 1 : int.Parse(argument) - 1];
+                if (named.interactable)
+                    named.isOn = !named.isOn;
                 return;
             }
             var button = target.Contains('.') ? field as Button

@@ -74,6 +74,14 @@ public sealed class GameFixture : IDisposable
 		typeof(AudioManager).GetField("_isSoundsOn", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
 		QualitySettings.SetQualityLevel(0);
 		typeof(PurchaseManager).GetField("OnPurchaseConsumable", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		CombatSystem.Encounter.CurrentEncounter = null;
+		CombatSceneManager.CombatCallbackQue.Clear();
+		CombatSceneManager.IsEventExecuting = false;
+		foreach (var handler in new[] { "CombatCallbackSequencedEvent", "EndTurnSequencedEvent" })
+			typeof(CombatSceneManager).GetField(handler, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		CameraFollower.FollowedTransforms.Clear();
+		foreach (var selected in new[] { "_selectedAbility", "_selectedPotion" })
+			typeof(ValbeLia.UI.Combat.AbilityMenu).GetField(selected, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();

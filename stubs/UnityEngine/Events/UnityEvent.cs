@@ -14,9 +14,11 @@ namespace UnityEngine.Events
         internal List<KeyValuePair<Delegate, object[]>> persistent = new List<KeyValuePair<Delegate, object[]>>();
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        protected void InvokePersistent()
+        // A listener without arguments of its own takes the event's (a dynamic one, in the inspector).
+        protected void InvokePersistent(params object[] eventArgs)
         {
-            foreach (var call in persistent.ToArray()) call.Key.DynamicInvoke(call.Value);
+            foreach (var call in persistent.ToArray())
+                call.Key.DynamicInvoke(call.Value.Length == 0 && call.Key.Method.GetParameters().Length > 0 ? eventArgs : call.Value);
         }
     }
 
@@ -29,6 +31,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void Invoke(T0 arg0) { InvokePersistent(); foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
     }
 }
