@@ -107,7 +107,8 @@ public class CombatSceneManager : MonoBehaviour
             return;
 
         var message = CombatCallbackQue.Dequeue();
-        ApplyEffects(message);
+        if (message.Effects != null)
+            ApplyEffects(Encounter.CurrentEncounter, message.Effects);
         if (message.OpCode == CombatCallback.OperationCodes.StartTurn)
         {
             Encounter.CurrentEncounter.TurnNumber = message.TurnNumber;
@@ -130,16 +131,13 @@ public class CombatSceneManager : MonoBehaviour
 
     /// <summary>
     /// Effects are applied before the callback is raised, because the status bars rewind from the
-    /// fighters' totals.
+    /// fighters' totals. The server applies them by the same rule.
     /// </summary>
-    private static void ApplyEffects(CombatCallback message)
+    public static void ApplyEffects(Encounter encounter, IEnumerable<Effect> effects)
     {
-        if (message.Effects == null)
-            return;
-
-        foreach (var effect in message.Effects)
+        foreach (var effect in effects)
         {
-            var fighter = Encounter.CurrentEncounter.Fighters.Find(f => f.CombatSpecificCharacterUID == effect.TargetUID);
+            var fighter = encounter.Fighters.Find(f => f.CombatSpecificCharacterUID == effect.TargetUID);
             if (fighter == null)
                 continue;
 

@@ -135,42 +135,6 @@ namespace GameServer
             return effects;
         }
 
-        // Applies the effects to the fighters, as the client applies them.
-        public static void Apply(Encounter encounter, IEnumerable<Effect> effects)
-        {
-            foreach (var effect in effects)
-            {
-                var fighter = encounter.Fighters.Find(f => f.CombatSpecificCharacterUID == effect.TargetUID);
-                switch (effect)
-                {
-                    case Effect.HealthChange health:
-                        fighter.Health = Math.Clamp(fighter.Health + health.Value, 0, fighter.Attributes.MaxHealth);
-                        break;
-                    case Effect.EnergyChange energy:
-                        fighter.Energy = Math.Clamp(fighter.Energy + energy.Value, 0, fighter.Attributes.MaxEnergy);
-                        break;
-                    case Effect.PotionsChange potions:
-                        fighter.Potions[(int)potions.PotionType] += potions.Value;
-                        fighter.Potions[0] += potions.Value;
-                        break;
-                    case Effect.ArmorChange armor:
-                        fighter.Attributes.Armor += armor.Value;
-                        break;
-                    case Effect.AddPersistentEffect add:
-                        var added = PersistentEffect.GetEffectByType(add.Type, add.EffectLevel);
-                        added.Id = add.Id;
-                        fighter.PersistentEffects.Add(added);
-                        break;
-                    case Effect.RemovePersistentEffect remove:
-                        fighter.PersistentEffects.RemoveAll(pe => pe.Id == remove.Id);
-                        break;
-                    case Effect.UpdateComboState combo:
-                        ((PersistentEffect.Combo)fighter.PersistentEffects.Find(pe => pe.Id == combo.Id)).State = combo.State;
-                        break;
-                }
-            }
-        }
-
         // The turns left on a fighter's effects go down by one at the end of its turn; the client
         // counts them down itself, so no effect carries it.
         public static void CountDown(Encounter.Fighter fighter)

@@ -118,21 +118,9 @@ namespace GameServer
         public Info CreateCharacter(Account account, CharacterTypes type)
         {
             var info = new Info { CharacterID = ++_lastCharacterId, CharacterType = type, Energy = MaxEnergy, MaxEnergy = MaxEnergy };
-            var attributes = Character.CreateFighterAttributes(type);
-            attributes.SetFighterAttributes(attributes.GetAttributesByLevel(info.Level, account.Name));
             account.Characters.Add(info);
-            account.Fighters[info.CharacterID] = new Encounter.Fighter
-            {
-                UserName = account.Name,
-                CharacterType = type,
-                CharacterExperience = info.Experience,
-                Attributes = attributes,
-                Health = attributes.MaxHealth,
-                Energy = attributes.MaxEnergy,
-                Abilities = Ability.AbilityNameToAbility
-                    .Where(a => a.Value.Type == AbilityType.CharacterAbility && a.Key.StartsWith(type.ToString()))
-                    .Select(a => a.Key).ToList()
-            };
+            account.Fighters[info.CharacterID] = CombatRules.CreateFighter(type, info.Level, account.Name);
+            account.Fighters[info.CharacterID].UserName = account.Name;
             return info;
         }
     }

@@ -201,7 +201,7 @@ namespace GameServer
             var enemy = caster == _player ? _opponent : _player;
             var ability = Ability.AbilityNameToAbility[abilityName];
             var effects = CombatRules.Cast(caster, enemy, abilityName);
-            CombatRules.Apply(_encounter, effects);
+            CombatSceneManager.ApplyEffects(_encounter, effects);
             Send(new Message.CombatCallback
             {
                 OpCode = Message.CombatCallback.OperationCodes.AbilityCast,
@@ -220,7 +220,7 @@ namespace GameServer
         {
             var fighter = _turnFighter;
             var effects = CombatRules.EndTurn(fighter);
-            CombatRules.Apply(_encounter, effects);
+            CombatSceneManager.ApplyEffects(_encounter, effects);
             CombatRules.CountDown(fighter);
             Send(new Message.CombatCallback { OpCode = Message.CombatCallback.OperationCodes.EffectsUpdate, Effects = effects });
             Send(new Message.CombatCallback { OpCode = Message.CombatCallback.OperationCodes.EndTurn });
