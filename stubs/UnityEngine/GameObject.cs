@@ -75,13 +75,15 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            Collect(_transform, includeInactive, list);
+            Collect(_transform, includeInactive, list, true);
             return list.ToArray();
         }
 
-        static void Collect<T>(Transform t, bool includeInactive, List<T> list)
+        // The object called on is always searched, active or not; below it, an inactive object (and
+        // what it holds) only with includeInactive.
+        static void Collect<T>(Transform t, bool includeInactive, List<T> list, bool calledOn = false)
         {
-            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+            if (!includeInactive && !calledOn && !t.gameObject.activeSelf) return;
             foreach (var c in t.gameObject.components) if (c is T) list.Add((T)(object)c);
             foreach (var child in t.children) Collect(child, includeInactive, list);
         }

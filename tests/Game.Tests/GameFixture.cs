@@ -60,6 +60,13 @@ public sealed class GameFixture : IDisposable
 		MainState.IsCharacterSelectionRequested = false;
 		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		ValbeLia.UI.Inventory.InventoryState.PlayerOutfit = null;
+		ValbeLia.UI.Inventory.InventoryState.SetVisibleState(false);
+		ValbeLia.UI.Inventory.RunesState.PlayerRunes = null;
+		ValbeLia.UI.Inventory.ChestsState.PlayerChests = null;
+		ValbeLia.UI.Inventory.SpheresState.PlayerSpheres = null;
+		AttributesState.SetVisibleState(false);
+		typeof(ValbeLia.UI.Inventory.InventoryInfoPanel).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();

@@ -159,6 +159,8 @@ namespace ValbeLia.UI.Inventory {
 
             rewardBasedVideo = RewardBasedVideoAd.Instance;
             isInitialized = true;
+            // The first video loads now; each one shown loads the next.
+            CacheVideo();
         }
 
         void OnEnable() {
