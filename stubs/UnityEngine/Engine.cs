@@ -266,8 +266,18 @@ namespace UnityEngine
                         Array.ConvertAll(call.Value, a => CopyValue(a, map))));
                 return copied;
             }
+            var type = v.GetType();
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly)
+            {
+                // A serializable class is serialized by value: the copy gets its own, with its fields copied.
+                var value = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                for (var t = type; t != typeof(object); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        f.SetValue(value, CopyValue(f.GetValue(v), map));
+                return value;
+            }
             var list = v as IList;
-            if (list == null || !(v is Array || v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))) return v;
+            if (list == null || !(v is Array || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))) return v;
             IList copy = v is Array ? Array.CreateInstance(v.GetType().GetElementType(), list.Count) : (IList)Activator.CreateInstance(v.GetType());
             for (int i = 0; i < list.Count; i++)
                 if (v is Array) copy[i] = CopyValue(list[i], map); else copy.Add(CopyValue(list[i], map));

@@ -82,6 +82,12 @@ public sealed class GameFixture : IDisposable
 		CameraFollower.FollowedTransforms.Clear();
 		foreach (var selected in new[] { "_selectedAbility", "_selectedPotion" })
 			typeof(ValbeLia.UI.Combat.AbilityMenu).GetField(selected, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		ValbeLia.UI.Inventory.InventoryState.PlayerOutfit = null;
+		ValbeLia.UI.Inventory.InventoryState.SetVisibleState(false);
+		ValbeLia.UI.Inventory.RunesState.PlayerRunes = null;
+		ValbeLia.UI.Inventory.ChestsState.PlayerChests = null;
+		ValbeLia.UI.Inventory.SpheresState.PlayerSpheres = null;
+		typeof(ValbeLia.UI.Inventory.InventoryInfoPanel).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		NetworkingSettings.ServerPort = (NetworkingSettings.NetworkPort)Port;
 		ApplicationManager.DebugMode = true;
 		Scenes.Register();
