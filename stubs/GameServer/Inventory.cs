@@ -64,6 +64,16 @@ namespace GameServer
             return true;
         }
 
+        // Puts a won or granted chest in the first free slot; false when every slot holds one.
+        public bool AddChest(Chests.ChestTypes type)
+        {
+            int slot = Array.IndexOf(Chests.ChestList, Chests.ChestTypes.None);
+            if (slot < 0)
+                return false;
+            Chests.ChestList[slot] = type;
+            return true;
+        }
+
         // Credits a chest's reward: funds, potions, spheres and the rune.
         public void CreditChest(Chests.Reward reward)
         {

@@ -12,11 +12,6 @@ using Info = Shared.Character.Info;
 
 namespace GameServer
 {
-    public partial class Account
-    {
-        public Chests ArenaChests = new Chests();
-    }
-
     partial class Session
     {
         private Timer _combatTimer;
@@ -242,12 +237,7 @@ namespace GameServer
             fighter.CharacterExperience = _fightCharacter.Experience;
             fighter.Raiting = Math.Max(0, fighter.Raiting + reward.RatingDelta);
             fighter.CombatCount++;
-            int slot = Array.IndexOf(_account.ArenaChests.ChestList, Chests.ChestTypes.None);
-            if (reward.Chest != Chests.ChestTypes.None && slot >= 0)
-            {
-                _account.ArenaChests.ChestList[slot] = reward.Chest;
-                reward.isChestAdded = true;
-            }
+            reward.isChestAdded = reward.Chest != Chests.ChestTypes.None && _account.AddChest(reward.Chest);
             Send(new Message.CombatCallback { OpCode = Message.CombatCallback.OperationCodes.EndCombat, Effects = new List<Effect> { reward } });
             _encounter = null;
             _ready = false;

@@ -1,6 +1,7 @@
 // The game-server stand-in: its answers to RaitingMsg, PromoCode and Moder.
 // The rating ranks every character of every account by its fighter's Raiting; a promo code credits
-// its crystals once per account; the moderator's grants go to the account, the rating to the
+// its crystals once per account; the moderator's grants go to the account (a chest to a free slot of
+// its inventory), the rating to the
 // selected character's fighter, and the character is sent again after each.
 using System.Collections.Generic;
 using System.Linq;
@@ -14,8 +15,6 @@ namespace GameServer
     {
         // The promo codes this account has redeemed.
         public HashSet<string> UsedPromoCodes = new HashSet<string>();
-        // The chests the moderator granted, in order.
-        public List<ChestTypes> GrantedChests = new List<ChestTypes>();
         // The position of each character (by CharacterID) in the last rating this account was sent.
         public Dictionary<int, int> SeenRatingPositions = new Dictionary<int, int>();
     }
@@ -105,7 +104,7 @@ namespace GameServer
                     }
                     if (message.ChestType != ChestTypes.None)
                     {
-                        _account.GrantedChests.Add(message.ChestType);
+                        _account.AddChest(message.ChestType);
                         answer.ChestType = message.ChestType;
                     }
                     break;

@@ -209,7 +209,7 @@ public class RatingTests
 		{
 			Assert.Equal(11000, account.Gold);
 			Assert.Equal(1100, account.Cristals);
-			Assert.Equal(new[] { ChestTypes.Golden }, account.GrantedChests);
+			Assert.Contains(ChestTypes.Golden, account.Chests.ChestList);
 		}
 		var fighter = account.Fighters[account.Characters[0].CharacterID];
 		Commands.Run("click GodMenu.OnRatingReset");
