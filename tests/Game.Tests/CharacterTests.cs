@@ -9,16 +9,13 @@ using Info = Shared.Character.Info;
 [Collection("Game")]
 public class CharacterTests
 {
-	const string Received = "<<<<-Server message:";
 	const string Create = "<- <Character><OpCode>Create</OpCode>";
 
 	// A new account creates its first character (the first one offered) and opens the attributes screen.
 	static void OpenAttributes(GameFixture game)
 	{
 		game.Start();
-		game.Until(() => game.Count(Received + "<Character><OpCode>ListResponse") == 2);
-		Commands.Run("click SelectCharacter._selectButton");
-		game.Until(() => game.Screen.Contains("Name: Player1"));
+		game.ToMainMenu();
 		Commands.Run("click MenuState.OnCharacterButton");
 		game.Until(() => game.Screen.Contains("Stamina: "));
 	}

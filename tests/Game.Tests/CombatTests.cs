@@ -182,9 +182,7 @@ public class CombatTests
 	{
 		var game = new GameFixture();
 		game.Start();
-		game.Until(() => game.Count(Received + "<Character><OpCode>ListResponse") == 2);
-		Commands.Run("click SelectCharacter._selectButton");
-		game.Until(() => game.Screen.Contains("Name: Player1"));
+		game.ToMainMenu();
 		return game;
 	}
 

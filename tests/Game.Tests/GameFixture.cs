@@ -94,6 +94,14 @@ public sealed class GameFixture : IDisposable
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Login");
 	}
 
+	// A new account's first start: it picks the first character offered and comes to the main menu.
+	public void ToMainMenu()
+	{
+		Until(() => Count("<<<<-Server message:<Character><OpCode>ListResponse") == 2);
+		Commands.Run("click SelectCharacter._selectButton");
+		Until(() => Screen.Contains("Name: Player1"));
+	}
+
 	public void Until(Func<bool> condition, float seconds = 20)
 	{
 		var end = DateTime.UtcNow.AddSeconds(seconds);

@@ -16,14 +16,6 @@ public class RatingTests
 {
 	const string Received = "<<<<-Server message:";
 
-	// The first start on a device: the new account picks its first character and comes to the main menu.
-	static void NewPlayer(GameFixture game)
-	{
-		game.Until(() => game.Count(Received + "<Character><OpCode>ListResponse") == 2);
-		Commands.Run("click SelectCharacter._selectButton");
-		game.Until(() => game.Screen.Contains("Name: Player1"));
-	}
-
 	static GameServer.Account Account(GameFixture game, string name)
 	{
 		lock (game.Server.Accounts)
@@ -35,7 +27,7 @@ public class RatingTests
 	{
 		using var game = new GameFixture();
 		game.Start();
-		NewPlayer(game);
+		game.ToMainMenu();
 		lock (game.Server.Accounts)
 		{
 			// Ten others above the player, 2000 down to 1100; the player is 11th, past the rows in view.
@@ -67,7 +59,7 @@ public class RatingTests
 	{
 		using var game = new GameFixture();
 		game.Start();
-		NewPlayer(game);
+		game.ToMainMenu();
 		lock (game.Server.Accounts)
 		{
 			for (int i = 0; i < 12; i++)
@@ -89,7 +81,7 @@ public class RatingTests
 	{
 		using var game = new GameFixture();
 		game.Start();
-		NewPlayer(game);
+		game.ToMainMenu();
 		Commands.Run("click SettingsButton");
 		game.Until(() => game.Screen.Contains("Sounds: "));
 		Commands.Run("click PromoCodeButton");
@@ -130,7 +122,7 @@ public class RatingTests
 	{
 		using var game = new GameFixture();
 		game.Start();
-		NewPlayer(game);
+		game.ToMainMenu();
 		Commands.Run("click SettingsButton");
 		game.Until(() => game.Screen.Contains("Sounds: "));
 		Commands.Run("click PromoCodeButton");
@@ -151,7 +143,7 @@ public class RatingTests
 	{
 		using var game = new GameFixture();
 		game.Start();
-		NewPlayer(game);
+		game.ToMainMenu();
 		Commands.Run("click SettingsButton");
 		game.Until(() => game.Screen.Contains("Sounds: on"));
 		Assert.Contains("Music: on", game.Screen);
@@ -186,7 +178,7 @@ public class RatingTests
 		using (var device = new GameFixture())
 		{
 			device.Start();
-			NewPlayer(device);
+			device.ToMainMenu();
 			Assert.Equal("ModeratorButton is disabled", Assert.Throws<ArgumentException>(() => Commands.Run("click ModeratorButton")).Message);
 		}
 
@@ -194,7 +186,7 @@ public class RatingTests
 		using var game = new GameFixture();
 		game.Start();
 		EngineHost.IsEditor = true;
-		NewPlayer(game);
+		game.ToMainMenu();
 		Commands.Run("click ModeratorButton");
 		game.Until(() => game.Screen.Contains("TimeLine: off"));
 		Commands.Run("click GodMenu.OnCristalsButton");

@@ -17,9 +17,7 @@ public class ShopTests
 	// A new account's first start goes on to the main menu with its first character.
 	static Account ToMenu(GameFixture game)
 	{
-		game.Until(() => game.Count(Received + "<Character><OpCode>ListResponse") == 2);
-		Commands.Run("click SelectCharacter._selectButton");
-		game.Until(() => game.Screen.Contains("Name: Player1"));
+		game.ToMainMenu();
 		lock (game.Server.Accounts)
 			return game.Server.Accounts.Values.Single();
 	}
