@@ -39,19 +39,26 @@ namespace Example
             hud.gameObject.SetActive(false);
             game.PlayerStatus = Status(hud, "Player");
             game.TargetStatus = Status(hud, "Enemy");
-            Abilities(hud);
-            Combos(hud);
-            Add<TurnTimer>(hud, "TurnTimer", typeof(Text), typeof(UGUI_FontGradient));
-            var slider = Add<Slider>(hud, "TimeScale");
+            // The fight's controls start anew with each fight: their state holds them as its prefab,
+            // and the Linker of the results' Lobby.
+            var controls = Node("Controls", hud, typeof(UIState), typeof(Linker));
+            controls.gameObject.SetActive(false);
+            var prefab = Node("Controls", controls);
+            prefab.gameObject.SetActive(false);
+            controls.GetComponent<UIState>().Prefab = prefab.gameObject;
+            Abilities(prefab);
+            Combos(prefab);
+            Add<TurnTimer>(prefab, "TurnTimer", typeof(Text), typeof(UGUI_FontGradient));
+            var slider = Add<Slider>(prefab, "TimeScale");
             slider.minValue = 0.1f;
             slider.maxValue = 3f;
             slider.value = 1f;
             var timeScale = slider.gameObject.AddComponent<TimeScale>();
-            slider.onValueChanged.AddListener(value => timeScale.OnTimeScale(slider));
-            Results(hud);
+            EngineHost.AddPersistentListener(slider.onValueChanged, (Action<UnityEngine.Object>)timeScale.OnTimeScale, slider);
+            Results(prefab);
             Link(Links, "LoadScreen", load);
-            Link(LinkerOf(load), "ToCombat", hud);
-            Link(Links, "Lobby", menu);
+            Link(LinkerOf(load), "ToCombat", hud, controls);
+            Link(controls.GetComponent<Linker>(), "Lobby", menu);
 
             // Damage floats over the fighters, effect names under the status panels.
             var world = Add<WorldUI>(UI, "WorldUI", typeof(Canvas));
@@ -112,13 +119,13 @@ namespace Example
         {
             var menu = Add<AbilityMenu>(hud, "AbilityMenu");
             var potions = Add<Button>(menu.transform, "PotionsButton");
-            potions.onClick.AddListener(menu.OnPotionMenu);
+            EngineHost.AddPersistentListener(potions.onClick, (Action)menu.OnPotionMenu);
             var potionsText = Add<Text>(potions.transform, "Potions");
             potionsText.text = "0";
             var abilities = Add<Button>(menu.transform, "AbilitiesButton");
-            abilities.onClick.AddListener(menu.OpenCharacterAbilityMenu);
+            EngineHost.AddPersistentListener(abilities.onClick, (Action)menu.OpenCharacterAbilityMenu);
             var endTurn = Add<Button>(menu.transform, "MoveButton");
-            endTurn.onClick.AddListener(menu.MakeMove);
+            EngineHost.AddPersistentListener(endTurn.onClick, (Action)menu.MakeMove);
             Set(menu, "_potionsButton", potions);
             Set(menu, "_potionsText", potionsText);
             Set(menu, "_abilitiesButton", abilities);
@@ -128,9 +135,9 @@ namespace Example
             bar.Value = 1;
             bar.gameObject.SetActive(false);
             var energy = Add<Button>(bar.transform, "PotionEnergy");
-            energy.onClick.AddListener(() => menu.OnPotionPress("PotionEnergy"));
+            EngineHost.AddPersistentListener(energy.onClick, (Action<string>)menu.OnPotionPress, "PotionEnergy");
             var health = Add<Button>(bar.transform, "PotionHealth");
-            health.onClick.AddListener(() => menu.OnPotionPress("PotionHealth"));
+            EngineHost.AddPersistentListener(health.onClick, (Action<string>)menu.OnPotionPress, "PotionHealth");
             Set(menu, "_potionsMenuBar", bar);
             Set(menu, "_energyPotionButton", energy);
             Set(menu, "_healthPotionButton", health);
@@ -159,11 +166,11 @@ namespace Example
             description.PEEtalon = debuff.gameObject;
             description.MeditationText = Add<Text>(description.transform, "Meditation");
             description.UseButton = Add<Button>(description.transform, "UseButton");
-            description.UseButton.onClick.AddListener(menu.OnUseButtonPress);
+            EngineHost.AddPersistentListener(description.UseButton.onClick, (Action)menu.OnUseButtonPress);
             Set(menu, "_abilityDescriptionPanel", description);
 
             var close = Add<Button>(menu.transform, "CloseAbilityMenu");
-            close.onClick.AddListener(menu.CloseMenu);
+            EngineHost.AddPersistentListener(close.onClick, (Action)menu.CloseMenu);
             Set(menu, "_closeAbilityMenuOnTapOutButton", close.gameObject);
         }
 
@@ -187,7 +194,7 @@ namespace Example
             results.TitleText = Add<Text>(results.resultsPanel, "ChestTitle");
             results.ChestImage = Add<Image>(results.resultsPanel, "Chest");
             results.ChestText = Add<Text>(results.resultsPanel, "ChestName", typeof(UGUI_FontGradient));
-            Add<Button>(results.resultsPanel, "NextButton").onClick.AddListener(results.OnNextButton);
+            EngineHost.AddPersistentListener(Add<Button>(results.resultsPanel, "NextButton").onClick, (Action)results.OnNextButton);
             results.resultsPanel.gameObject.SetActive(false);
             results.resultsPanel2 = (RectTransform)Node("ResultsPanel", results.transform);
             results.TitleText2 = Add<Text>(results.resultsPanel2, "Title");
@@ -196,7 +203,7 @@ namespace Example
             results.RatingValue = Add<Text>(results.resultsPanel2, "RatingValue", typeof(UGUI_FontGradient));
             results.GoldText = Add<Text>(Node("GoldRow", results.resultsPanel2), "Gold");
             results.ExpText = Add<Text>(results.resultsPanel2, "Experience");
-            Add<Button>(results.resultsPanel2, "OkButton").onClick.AddListener(results.OnOkButton);
+            EngineHost.AddPersistentListener(Add<Button>(results.resultsPanel2, "OkButton").onClick, (Action)results.OnOkButton);
             results.resultsPanel2.gameObject.SetActive(false);
             var labels = new Dictionary<ChestTypes, string>
             {

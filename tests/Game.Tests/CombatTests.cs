@@ -136,6 +136,12 @@ public class CombatTests
 		Assert.Equal(SceneManager.Scenes.Menu, SceneManager.ActiveScene);
 		lock (game.Server.Accounts)
 			Assert.Equal(10, game.Server.Accounts.Values.Single().Fighters[1].CombatCount);
+
+		// The next fight loads its arena again.
+		Commands.Run("click MenuState.OnArenaClick");
+		game.Until(() => game.Screen.Contains("[LoadCombat]"));
+		EngineHost.Step(5);
+		game.Until(PlayersTurn);
 	}
 
 	[Fact]
