@@ -6,9 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Inventory;
-using FighterAttributes = Shared.Character.FighterAttributes;
 using Info = Shared.Character.Info;
 
 namespace GameServer
@@ -25,9 +23,6 @@ namespace GameServer
         public Runes Runes = StartRunes();
         public Chests Chests = new Chests { ChestList = new[] { Chests.ChestTypes.Wooden, Chests.ChestTypes.Iron, Chests.ChestTypes.None, Chests.ChestTypes.None } };
         public Spheres Spheres = StartSphereStock();
-
-        // What the inventory last added to each character's attributes, taken off before the next count.
-        private readonly Dictionary<int, KeyValuePair<FighterAttributes, Dictionary<FieldInfo, double>>> _inventoryBonuses = new Dictionary<int, KeyValuePair<FighterAttributes, Dictionary<FieldInfo, double>>>();
 
         private static Potions StartPotionStock()
         {
@@ -122,29 +117,17 @@ namespace GameServer
         }
 
         // Gives the character's fighter the bonuses of the outfit, the used runes and the active potions, in
-        // place of the ones it had from them before.
+        // place of the ones it had from them before: its attributes are made anew from its points.
         public void ApplyInventoryBonuses(Info info)
         {
             var fighter = Fighters[info.CharacterID];
-            var attributes = fighter.Attributes;
-            var fields = attributes.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
-                .Where(f => !f.IsInitOnly && (f.FieldType == typeof(int) || f.FieldType == typeof(float))).ToList();
-            KeyValuePair<FighterAttributes, Dictionary<FieldInfo, double>> last;
-            if (_inventoryBonuses.TryGetValue(info.CharacterID, out last) && last.Key == attributes)
-                foreach (var bonus in last.Value)
-                    AddToField(attributes, bonus.Key, -bonus.Value);
-            var before = fields.ToDictionary(f => f, f => Convert.ToDouble(f.GetValue(attributes)));
+            var points = fighter.Attributes;
+            fighter.Attributes = Shared.Character.CreateFighterAttributes(info.CharacterType);
+            fighter.Attributes.SetFighterAttributes(new Shared.Character.Attributes
+                { Stamina = points.StaminaBase, Strength = points.StrengthBase, Intellect = points.IntellectBase, Agility = points.AgilityBase });
             Outfit.ApplyBonuses(fighter);
             Runes.ApplyBonuses(fighter);
             Potions.ApplyBonuses(fighter);
-            _inventoryBonuses[info.CharacterID] = new KeyValuePair<FighterAttributes, Dictionary<FieldInfo, double>>(attributes,
-                fields.ToDictionary(f => f, f => Convert.ToDouble(f.GetValue(attributes)) - before[f]));
-        }
-
-        private static void AddToField(FighterAttributes attributes, FieldInfo field, double value)
-        {
-            double sum = Convert.ToDouble(field.GetValue(attributes)) + value;
-            field.SetValue(attributes, field.FieldType == typeof(int) ? (object)(int)Math.Round(sum) : (float)sum);
         }
     }
 }
