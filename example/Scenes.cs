@@ -22,9 +22,9 @@ namespace Example
         // The root of the UI, kept across scene loads; its children are the screens.
         public static Transform UI;
         // The main menu keeps its funds on top of the screens opened from it: they are its children,
-        // beside Menu, and its Linker holds their links.
+        // beside Menu, each with the Linker of its own links.
         public static MainState Main;
-        public static Linker MainLinks, MenuLinks, Links;
+        public static Linker MenuLinks, Links;
         public static AttributesState Attributes;
         public static BuyResourcesMessage BuyResources;
 
@@ -94,11 +94,9 @@ namespace Example
             main.energyText = Add<Text>(main.transform, "Energy");
             main.goldTextGroup = Group(main.transform, "Gold");
             main.cristalsTestGroup = Group(main.transform, "Crystals");
-            MainLinks = main.gameObject.AddComponent<Linker>();
-            Link(MainLinks, "OnCharacterRequest", select);
+            Link(main.gameObject.AddComponent<Linker>(), "OnCharacterRequest", select);
             var menuState = Screen<MenuState>("Menu", true, main.transform);
             MenuLinks = menuState.gameObject.AddComponent<Linker>();
-            Link(MainLinks, "OnClose", menuState);
 
             // The character's attributes: the form sits under the blur image.
             Attributes = ScreenPrefab<AttributesState>("Attributes", main.transform);
