@@ -120,6 +120,7 @@ namespace GameServer
                 fighter.Encounter = _encounter;
                 fighter.Health = fighter.Attributes.MaxHealth;
                 fighter.Energy = fighter.Attributes.MaxEnergy;
+                fighter.MatchmakingWeight = fighter.Attributes.TotalWeight;
                 fighter.Potions = (int[])CombatRules.FightPotions.Clone();
             }
             _ready = false;

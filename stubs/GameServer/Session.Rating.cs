@@ -1,8 +1,8 @@
 // The game-server stand-in: its answers to RaitingMsg, PromoCode and Moder.
 // The rating ranks every character of every account by its fighter's Raiting; a promo code credits
 // its crystals once per account; the moderator's grants go to the account (a chest to a free slot of
-// its inventory), the rating to the
-// selected character's fighter, and the character is sent again after each.
+// its inventory, answered only when stored), the rating to the selected character's fighter.
+// The character is sent again after each grant and each credited code.
 using System.Collections.Generic;
 using System.Linq;
 using Networking;
@@ -88,6 +88,8 @@ namespace GameServer
             if (success)
                 _account.Cristals += reward;
             Send(new Message.PromoCode { OpCode = Message.PromoCode.OperationCodes.Response, Success = success, Reward = success ? reward : 0 });
+            if (success)
+                SendCharacter(_character);
         }
 
         private void OnModer(Message.Moder message)
@@ -102,11 +104,8 @@ namespace GameServer
                         _account.Cristals += message.Reward.Cristals;
                         answer.Reward = message.Reward;
                     }
-                    if (message.ChestType != ChestTypes.None)
-                    {
-                        _account.AddChest(message.ChestType);
+                    if (message.ChestType != ChestTypes.None && _account.AddChest(message.ChestType))
                         answer.ChestType = message.ChestType;
-                    }
                     break;
                 case Message.Moder.OperationCodes.Rating:
                     // Amount is the new rating: the menu sends 1000 to reset it, or the current one

@@ -60,6 +60,8 @@ public class CombatTests
 		game.Until(() => game.Screen.Contains("PlayerName: Player1") && game.Screen.Contains("EnemyName: "));
 		Assert.Contains("[LoadCombat]", game.Screen);
 		Assert.Contains("PlayerRating: <size=50>-</size>", game.Screen);
+		Assert.Contains("  PlayerBR: 400\n", game.Screen);
+		Assert.Contains("  EnemyBR: " + Opponent().Attributes.TotalWeight.ToString("0") + "\n", game.Screen);
 		EngineHost.Step(5);
 		game.Until(PlayersTurn);
 		Assert.Contains(SceneManager.ActiveScene, new[] { SceneManager.Scenes.ForestArena_02, SceneManager.Scenes.FireArena, SceneManager.Scenes.FrozenArena });

@@ -94,6 +94,7 @@ public class RatingTests
 		Commands.Run("click PromoCodeState._okButton");
 		game.Until(() => game.Screen.Contains("Reward: 100"));
 		Assert.Equal(GameServer.Server.StartCristals + 100, Server(game, () => Account(game, "Player1").Cristals));
+		game.Until(() => game.Screen.Contains("Crystals: " + (GameServer.Server.StartCristals + 100) + "\n"));
 		Assert.Equal("True", PlayerPrefs.GetString("PromoCodeOwned"));
 		Commands.Run("click PromoCodeReward.OnClose");
 		game.Until(() => !game.Screen.Contains("Reward: 100"));
