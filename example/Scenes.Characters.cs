@@ -70,7 +70,7 @@ namespace Example
             comboSlider.maxValue = 8;
             EngineHost.AddPersistentListener(comboSlider.onValueChanged, (System.Action)combo.OnSliderChanged);
             Set(combo, "_abilitySlider", comboSlider);
-            Set(combo, "_headerText", Add<Text>(comboBlur.transform, "Header"));
+            Set(combo, "_headerText", RatingText(comboBlur.transform, "Header", "Комбо"));
             for (int i = 0; i < 3; i++)
             {
                 var item = Add<ComboItem>(comboBlur.transform, "Ability" + i);

@@ -15,7 +15,8 @@ namespace Example
 
             // The rating: its form under the blur image (each window's form starts hidden until the
             // window shows it); the top three rows are fixed, each later entry clones the hidden row
-            // template, and the player's own row is pinned below the list.
+            // template, and the player's own row is pinned below the list, under a node of its own
+            // so that showing the form leaves the row as RaitingState set it.
             var rating = ScreenPrefab<RaitingState>("Raiting", Main.transform);
             Link(MenuLinks, "Raiting", rating);
             Link(LinkerOf(rating), "OnClose", menu);
@@ -29,7 +30,7 @@ namespace Example
             scrollbar.value = 1;
             EngineHost.AddPersistentListener(scrollbar.onValueChanged, (System.Action)rating.OnSliderChanged);
             Set(rating, "_scrollBar", scrollbar);
-            Set(rating, "_playerRow", RatingRow(form, "Player"));
+            Set(rating, "_playerRow", RatingRow(Node("Pinned", form), "Player"));
             RatingButton(form, "Close", rating.OnCloseButton);
             form.SetChildActivity(false);
 

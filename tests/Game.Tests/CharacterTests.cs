@@ -179,7 +179,7 @@ public class CharacterTests
 
 		Commands.Run("click ComboState.OnUpgradeButton");
 		game.Until(() => game.Screen.Contains("Price: за 100\n"));
-		Assert.Contains("Action: купить", game.Screen);
+		Assert.Contains("Action: купить Комбо\n", game.Screen);
 		Commands.Run("click TransactionState.OnCancelButton");
 		game.Until(() => game.Screen.Contains("Effects: ") && !game.Screen.Contains("Price: "));
 	}
