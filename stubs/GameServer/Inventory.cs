@@ -59,11 +59,12 @@ namespace GameServer
             return true;
         }
 
-        // Puts a won or granted chest in the first free slot; false when every slot holds one.
+        // Puts a won or granted chest in the first free slot; false for no chest, or when every slot
+        // holds one.
         public bool AddChest(Chests.ChestTypes type)
         {
             int slot = Array.IndexOf(Chests.ChestList, Chests.ChestTypes.None);
-            if (slot < 0)
+            if (type == Chests.ChestTypes.None || slot < 0)
                 return false;
             Chests.ChestList[slot] = type;
             return true;

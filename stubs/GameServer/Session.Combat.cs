@@ -238,7 +238,7 @@ namespace GameServer
             fighter.CharacterExperience = _fightCharacter.Experience;
             fighter.Raiting = Math.Max(0, fighter.Raiting + reward.RatingDelta);
             fighter.CombatCount++;
-            reward.isChestAdded = reward.Chest != Chests.ChestTypes.None && _account.AddChest(reward.Chest);
+            reward.isChestAdded = _account.AddChest(reward.Chest);
             Send(new Message.CombatCallback { OpCode = Message.CombatCallback.OperationCodes.EndCombat, Effects = new List<Effect> { reward } });
             _encounter = null;
             _ready = false;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Networking;
 using Shared;
-using ChestTypes = Inventory.Chests.ChestTypes;
 
 namespace GameServer
 {
@@ -104,7 +103,7 @@ namespace GameServer
                         _account.Cristals += message.Reward.Cristals;
                         answer.Reward = message.Reward;
                     }
-                    if (message.ChestType != ChestTypes.None && _account.AddChest(message.ChestType))
+                    if (_account.AddChest(message.ChestType))
                         answer.ChestType = message.ChestType;
                     break;
                 case Message.Moder.OperationCodes.Rating:
