@@ -63,10 +63,9 @@ public class AbilityLayoutGroup : LayoutGroup
 		int len = Mathf.Min(rectChildren.Count, positions.Length);
 		for (int i = 0; i < len; i++)
 		{
-			// Positions are cell centres; half a cell is taken off to get the edge, for example x
-			// 100 with width 80 puts the edge at 60.
-			SetChildAlongAxis(rectChildren[i], 0, positions[i].x - cellSize[0] * 0.5f, cellSize[0]);
-			SetChildAlongAxis(rectChildren[i], 1, positions[i].y - cellSize[1] * 0.5f, cellSize[1]);
+			// Positions are cell centres, measured from the group's centre that SetCellsSize anchors
+			// each cell to.
+			rectChildren[i].anchoredPosition = positions[i];
 		}
 	}
 }

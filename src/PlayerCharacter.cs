@@ -486,7 +486,7 @@ public class PlayerCharacter : MonoBehaviour
         {
             if (ValbeLia.UI.GameState.Instance != null)
             {
-                var stat = GetCharStatusByUID(_animatedCallback.CharacterUID);
+                var stat = GetCharStatusByUID(player.CharacterUID);
                 stat.UpdateEffects();
             }
         }

@@ -622,14 +622,13 @@ namespace CombatSystem
 			public float AmountPerEffect;
 			public override string GetText(Encounter.Fighter casterFighter)
 			{
-				return "Выбивает " + AmountPerEffect + "% жизней за каждый статус противника.";
+				return "Выбивает " + AmountPerEffect * 100 + "% жизней за каждый статус противника.";
 			}
 
 			public override List<Effect> GetEffects(AbilityState state)
 			{
 				// Only visible statuses count. AmountPerEffect is multiplied directly by
-				// MaxHealth, so 0.05 means 5% per status, while the tooltip prints the raw number
-				// followed by %.
+				// MaxHealth, so 0.05 means 5% per status.
 				var effectsCount = state.Target.PersistentEffects.Count(pe => !pe.Hidden);
 				var effects = new List<Effect>();
 				var effect = new Effect.HealthChange

@@ -1567,9 +1567,8 @@ namespace Shared
 
       public override float MaxEnergy
       {
-        // base.MaxEnergy already includes MaxEnergyBonus, so the bonus is counted twice before the
-        // 0.6 factor.
-        get { return (base.MaxEnergy + MaxEnergyBonus)*0.6f; }
+        // base.MaxEnergy already includes MaxEnergyBonus, so the bonus takes the 0.6 factor too.
+        get { return base.MaxEnergy*0.6f; }
       }
     }
 
@@ -1619,9 +1618,8 @@ namespace Shared
 
       public override float MaxHealth
       {
-        // base.MaxHealth already includes MaxHealthBonus, so the bonus is counted twice before the
-        // 0.7 factor.
-        get { return (base.MaxHealth + MaxHealthBonus)*0.7f; }
+        // base.MaxHealth already includes MaxHealthBonus, so the bonus takes the 0.7 factor too.
+        get { return base.MaxHealth*0.7f; }
       }
     }
 

@@ -5,7 +5,7 @@ namespace ValbeLia
 {
     public static class Localization
     {
-        static string LangFileName = "Localization.csv";
+        static string LangFileName = "Localization";
 
         static Dictionary<string, string> current;
 

@@ -43,17 +43,6 @@ namespace UnityEngine.UI
         {
             _layoutInput[axis] = new Vector3(totalMin, totalPreferred, totalFlexible);
         }
-
-        // pos is the child's lower edge along the axis, measured from the group's centre.
-        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size)
-        {
-            Vector2 sizeDelta = rect.sizeDelta;
-            Vector3 position = rect.localPosition;
-            if (axis == 0) { sizeDelta.x = size; position.x = pos + size * 0.5f; }
-            else { sizeDelta.y = size; position.y = pos + size * 0.5f; }
-            rect.sizeDelta = sizeDelta;
-            rect.localPosition = position;
-        }
     }
 
     public class GridLayoutGroup : LayoutGroup { }

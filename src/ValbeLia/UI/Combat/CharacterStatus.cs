@@ -91,6 +91,7 @@ namespace ValbeLia.UI.Combat
         void OnDisable ()
         {
             CleanUpEffects();
+            CombatSceneManager.CombatCallbackSequencedEvent -= OnCombatCallbackSequenced;
         }
         //--------------------------------------------------------------------------------
 
@@ -523,9 +524,9 @@ namespace ValbeLia.UI.Combat
                 // Shown for 0.8 s and hidden for 0.2 s, so the notice blinks once a second with
                 // the elapsed seconds.
                 _waitForReconnectText.text = "Ожидание подключения " + (Time.realtimeSinceStartup - starTime).ToString("0") + "s";
-                yield return new WaitForSeconds(0.8f);
+                yield return new WaitForSecondsRealtime(0.8f);
                 _waitForReconnectText.text = string.Empty;
-                yield return new WaitForSeconds(0.2f);
+                yield return new WaitForSecondsRealtime(0.2f);
             }
 		}
         //--------------------------------------------------------------------------------

@@ -61,8 +61,6 @@ namespace ValbeLia.UI.Inventory
 
             // Подготовка к анимации, устанавливаем корректные аттрибуты коробке
             _chestImage.sprite = ChestSprites[(int)chestType];
-            // If the reward gives no cells, PlayAnimation throws on the first element and the OK
-            // button never appears.
             _unboxCells = PrepareUnboxCells(reward);
 
             OnButtonOk = OnClose;
@@ -175,14 +173,17 @@ namespace ValbeLia.UI.Inventory
         IEnumerator PlayAnimation()
         {
             // The first cell appears with no delay, and each later one appears ItemShowInterval
-            // after the one before.
-            UnboxCell unboxCell = _unboxCells[0];
-            unboxCell.StartCoroutine(unboxCell.Show());
+            // after the one before; a reward with no cells shows the button alone.
+            if (_unboxCells.Count > 0)
+            {
+                UnboxCell unboxCell = _unboxCells[0];
+                unboxCell.StartCoroutine(unboxCell.Show());
+            }
 
             for (int i = 1; i < _unboxCells.Count; i++)
             {
                 yield return new WaitForSeconds(ItemShowInterval);
-                unboxCell = _unboxCells[i];
+                UnboxCell unboxCell = _unboxCells[i];
                 unboxCell.StartCoroutine(unboxCell.Show());
             }
 

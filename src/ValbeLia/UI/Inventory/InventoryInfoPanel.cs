@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,7 +26,7 @@ namespace ValbeLia.UI.Inventory {
         private bool _isCallBacksSetted = false;
         private static bool isInitialized = false;
         private static bool isFinished = false;
-        private static Queue<ADCallBack> callbacks = new Queue<ADCallBack>();
+        private static ConcurrentQueue<ADCallBack> callbacks = new ConcurrentQueue<ADCallBack>();
 
         public CustomMultilineText Text;
         public Image SeparatorLine;
@@ -131,8 +132,9 @@ namespace ValbeLia.UI.Inventory {
         }
 
         private void Update() {
-            while (callbacks.Count > 0) {
-                callbacks.Dequeue().Invoke();
+            ADCallBack callback;
+            while (callbacks.TryDequeue(out callback)) {
+                callback.Invoke();
             }
         }
 

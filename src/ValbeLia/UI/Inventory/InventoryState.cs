@@ -265,7 +265,8 @@ namespace ValbeLia.UI.Inventory
 
 		void UpdateCharacterUI()
 		{
-			if (PlayerOutfit == null) 
+			// The slots exist once ShowCharacterUI has run, which calls this again.
+			if (PlayerOutfit == null || !_IsVisibleState) 
 			{
 				return;
 			}

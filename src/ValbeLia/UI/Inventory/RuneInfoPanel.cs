@@ -50,7 +50,7 @@ namespace ValbeLia.UI.Inventory
             }
             else
             {
-                this.BonusTextList[0].alignment = TextAnchor.MiddleRight;
+                this.BonusTextList[0].alignment = bonusTexts.Count > 1 ? TextAnchor.MiddleRight : TextAnchor.MiddleCenter;
 
                 // Every slot is set on each call, so lines left from a longer rune are hidden.
                 this.BonusTextList[2].gameObject.SetActive(false);
