@@ -161,7 +161,7 @@ namespace Networking
 				{
 					Name = name;
 					TypeName = value.GetType().Name;
-					Value = value.ToString();
+					Value = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 

@@ -61,7 +61,7 @@ public sealed class GameFixture : IDisposable
 		MainState.CharacterInfo = null;
 		MainState.IsCharacterSelectionRequested = false;
 		SceneManager.IsFadeOutEnabled = true;
-		CharacterListState.CharacterInfoList = new List<Shared.Character.Info>();
+		CharacterListState.CharacterInfoList = null;
 		typeof(SelectCharacter).GetField("isCharacterListReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		AttributesState.SetVisibleState(false);
 		AttributesOldState.CharacterAttributes = null;

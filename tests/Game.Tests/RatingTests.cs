@@ -77,6 +77,27 @@ public class RatingTests
 	}
 
 	[Fact]
+	public void J18_TenRowsFitInViewWithoutScrolling()
+	{
+		using var game = new GameFixture();
+		game.Start();
+		game.ToMainMenu();
+		lock (game.Server.Accounts)
+			for (int i = 0; i < 9; i++)
+			{
+				var other = game.Server.GetAccount("other" + i);
+				other.Fighters[game.Server.CreateCharacter(other, CharacterTypes.Air).CharacterID].Raiting = 1000;
+			}
+
+		Commands.Run("click MenuState.OnRaitingButton");
+		game.Until(() => game.Screen.Contains("Position: 10."));
+		EngineHost.Step(1);
+		Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<UnityEngine.UI.Scrollbar>().value);
+		// The player's own row is in view, so it is not pinned below as well.
+		Assert.Single(Regex.Matches(game.Screen, "UserName: Player1\n"));
+	}
+
+	[Fact]
 	public void J19_PromoCodeCreditsAGoodCodeOnceAndRefusesAWrongOne()
 	{
 		using var game = new GameFixture();

@@ -70,9 +70,15 @@ public class StartTests
 	public void J4_NewAccountCreatesItsFirstCharacter()
 	{
 		using var game = new GameFixture();
+		// A type shown last on this device: with no characters the first type is offered, and shown.
+		PlayerPrefs.SetInt("LastCharacter", (int)Scenes.Playable[2]);
 		game.Start();
 		game.Until(() => game.Count(Received + "<Character><OpCode>ListResponse") == 2);
 		Assert.Contains(CharacterListState.CharacterToDescription[Scenes.Playable[0]].Split('\n')[0], game.Screen);
+		var markers = UnityEngine.Object.FindObjectOfType<SelectCharacter>().transform.Find("Markers");
+		game.Until(() => markers.GetChild(0).GetChild(1).GetComponent<UnityEngine.UI.Graphic>().canvasRenderer.GetAlpha() == 1);
+		Commands.Run("click SelectCharacter.OnInfoButton");
+		game.Until(() => game.Screen.Contains(CharacterListState.Char2Special[Scenes.Playable[0]].Trim()));
 		foreach (var type in Scenes.Playable.Skip(1))
 		{
 			Commands.Run("click SelectCharacter.OnNextButton");

@@ -67,10 +67,10 @@ namespace ValbeLia.UI
 
         private void OnCharacter(global::Networking.Message.Character message)
         {
-            if (message.OpCode == Character.OperationCodes.Set)
+            if (message.OpCode == Character.OperationCodes.Set && CharacterAttributes != null)
             {
                 // Character data such as level changes free points and derived values, so the
-                // screen is redrawn with the current committed attributes.
+                // screen is redrawn with the current committed attributes, once they have come.
                 UpdateUI();
             }
         }

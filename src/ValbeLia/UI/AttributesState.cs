@@ -237,8 +237,9 @@ namespace ValbeLia.UI
         {
             AudioManager.Play(AudioManager.SoundType.Close);
             // Stops the running show animation so it cannot set IsVisibleState back to true while
-            // the hide runs.
+            // the hide runs, and a pending ShowForm so the form stays hidden.
             StopAllCoroutines();
+            CancelInvoke("ShowForm");
             StartCoroutine("HideSlowly", "OnClose");
         }
 

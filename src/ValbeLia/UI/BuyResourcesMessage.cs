@@ -59,20 +59,21 @@ namespace ValbeLia.UI
             // Lookup is by enum name, so each SpriteList Name must match a CurrencyType member
             // exactly.
             var resSprite = Instance.SpriteList.Find( rs => rs.Name == resName);
+            Instance.SpriteList.ForEach(rs => rs.Image.gameObject.SetActive(rs == resSprite));
+            // The Sprite overload sets OnConfirm to ShowCristallShop, so the currency's own shop is
+            // set after it.
+            var message = Show((Sprite)null, amount);
             if (resSprite != null)
             {
-                resSprite.Image.gameObject.SetActive(true);
-                Instance.SetConfirmAction(() => {
+                message.SetConfirmAction(() => {
                     Instance.GetComponent<Linker>().ActivateLink(resSprite.LinkName, false);
                 });
             }
-
-            // The Sprite overload then replaces OnConfirm with ShowCristallShop, which overrides
-            // the confirm action set just above, even for Gold.
-            return Show((Sprite)null, amount);
+            return message;
         }
         public static BuyResourcesMessage Show(Sprite resourceSprite, int amount)
         {
+            Instance.ResourceImage.enabled = true;
             if (resourceSprite)
                 Instance.ResourceImage.sprite = resourceSprite;
             else

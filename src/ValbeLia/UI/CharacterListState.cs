@@ -30,7 +30,7 @@ namespace ValbeLia.UI
         private float _iconFadeLength = IconFadeLengthStart;
         private static float MarkerNeighborAlpha = 0.15f;
 
-        public static List<Info> CharacterInfoList = new List<Info>();
+        public static List<Info> CharacterInfoList = null;
         public static Dictionary<CharacterTypes, string> CharacterToDescription = new Dictionary<CharacterTypes, string>
         {
             {
@@ -314,6 +314,7 @@ namespace ValbeLia.UI
             UpdateMarkerPanel(_lastActive, characterType);
             _lastActive = characterType;
             UpdateUI(characterType);
+            AnimateUI();
 
             // Remembered so the next Start opens on the same character.
             PlayerPrefs.SetInt("LastCharacter", (int) characterType);

@@ -165,6 +165,7 @@ namespace ValbeLia.UI
             _activeCombo = null;
             Debug.Log("---- Clear combo panel");
             _activeCombo = null;
+            _backImage.enabled = false;
             foreach (Transform child in IconGroup.transform)
             {
                 if (child == _etalonItem.transform)

@@ -101,6 +101,7 @@ namespace ValbeLia.UI
                     }
                 }
             }
+            _abilitySlider.maxValue = Mathf.Max(_comboList.Count - 1, 0);
             StartCoroutine(ShowSlowly());
         }
 
@@ -114,8 +115,14 @@ namespace ValbeLia.UI
         /// </summary>
         IEnumerator UpdateUI(int comboId)
         {
-            // comboId comes from the slider value, so the slider range must stay within
-            // _comboList, and each combo must list at least three abilities for the lookups below.
+            // comboId comes from the slider value, whose range Start sets from _comboList; each
+            // combo must list at least three abilities for the lookups below. A fighter with no
+            // combo gets the form with nothing in it.
+            if (_comboList.Count == 0)
+            {
+                ShowForm();
+                yield break;
+            }
             PersistentEffect.Combo comboEffect = _comboList[comboId];
             List<YieldInstruction> awaitList = new List<YieldInstruction>();
             List<AsyncRequest<Sprite>> requestList = new List<AsyncRequest<Sprite>>();
@@ -291,9 +298,9 @@ namespace ValbeLia.UI
             blurImage.raycastTarget = true;
             StartCoroutine(BlurAnimation(ShowTime, true));
             // UpdateUI waits ButtonDelay itself, so the form appears about ShowFormAfter seconds
-            // after the blur starts.
+            // after the blur starts. Started by name, so that a slide stops it alone.
             yield return new WaitForSeconds(ShowFormAfter - ButtonDelay);
-            StartCoroutine(UpdateUI((int)_abilitySlider.value));
+            StartCoroutine("UpdateUI", (int)_abilitySlider.value);
         }
 
         /// <summary>
@@ -398,9 +405,10 @@ namespace ValbeLia.UI
             AudioManager.Play(AudioManager.SoundType.Slide);
             // Icons shown after a slider change fade in; the first display does not.
             _iconFadeLength = IconFadeLengthDefault;
-            // Cancels an earlier UpdateUI so a fast slide cannot apply old icons over newer ones.
-            StopAllCoroutines();
-            StartCoroutine(UpdateUI((int)_abilitySlider.value));
+            // Cancels an earlier UpdateUI so a fast slide cannot apply old icons over newer ones; the
+            // blur and a closing go on.
+            StopCoroutine("UpdateUI");
+            StartCoroutine("UpdateUI", (int)_abilitySlider.value);
         }
 
         Fighter GetFighter()

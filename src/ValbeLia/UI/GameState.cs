@@ -166,6 +166,7 @@ namespace ValbeLia.UI
         {
             if (CombatSceneManager.IsEventExecuting)
             {
+                CombatSceneManager.EndTurnSequencedEvent -= OnEndTurnSequenced;
                 CombatSceneManager.EndTurnSequencedEvent += OnEndTurnSequenced;
             }
             else

@@ -159,7 +159,7 @@ namespace ValbeLia.UI
               }
               else if (setting.TypeName == typeof(float).Name)
               {
-                PlayerPrefs.SetFloat(setting.Name, float.Parse(setting.Value));
+                PlayerPrefs.SetFloat(setting.Name, float.Parse(setting.Value, System.Globalization.CultureInfo.InvariantCulture));
               }
               else
               {

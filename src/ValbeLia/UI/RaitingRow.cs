@@ -52,6 +52,8 @@ namespace ValbeLia.UI
             }
             else
             {
+                DeltaArrow.gameObject.SetActive(true);
+                PositionDelta.gameObject.SetActive(true);
                 if (posChange > 0)
                 {
                     // Index 1 holds the sprite and colour for moving up, index 0 for moving down;

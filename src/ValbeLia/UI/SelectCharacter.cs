@@ -161,8 +161,7 @@ namespace ValbeLia.UI
                 }
                 else
                 {
-                    _lastActive = _avaliableCharacters[0];
-                    UpdateUI(_lastActive);
+                    ShowCharacter(_avaliableCharacters[0]);
                 }
             }
             if (message.OpCode == Character.OperationCodes.Set)
@@ -196,6 +195,7 @@ namespace ValbeLia.UI
             _lastActive = characterType; //Обновляем текущий элемент выбора
             PlayerPrefs.SetInt("LastCharacter", (int)characterType);
             UpdateUI(characterType);
+            AnimateUI();
 
 
             Sprite sourceSprite;
@@ -335,7 +335,7 @@ namespace ValbeLia.UI
 
         public void OnInfoButton(GameObject sender)
         {
-            Tooltip.Show(sender.transform.TransformPoint(new Vector3(0, 16)), CharacterListState.Char2Special[_currentCharInfo.CharacterType]);
+            Tooltip.Show(sender.transform.TransformPoint(new Vector3(0, 16)), CharacterListState.Char2Special[_lastActive]);
         }
         #endregion
 
