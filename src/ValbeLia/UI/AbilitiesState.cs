@@ -112,7 +112,7 @@ namespace ValbeLia.UI
         {
             // Only Set messages refresh the view, after a 0.1 s delay.
             if (message.OpCode == Character.OperationCodes.Set)
-                StartCoroutine(UpdateUIDelayed(0.1f));
+                StartCoroutine("UpdateUIDelayed", 0.1f);
         }
 
         private IEnumerator UpdateUI()
@@ -337,9 +337,9 @@ namespace ValbeLia.UI
         {
             AudioManager.Play(AudioManager.SoundType.Slide);
             // Cancels refreshes still pending for earlier positions, so only the latest slider
-            // position is drawn.
-            StopAllCoroutines();
-            StartCoroutine(UpdateUIDelayed(ButtonDelay));
+            // position is drawn; the blur and a closing go on.
+            StopCoroutine("UpdateUIDelayed");
+            StartCoroutine("UpdateUIDelayed", ButtonDelay);
         }
 
         public void OnUpgradeButton(GameObject sender)
