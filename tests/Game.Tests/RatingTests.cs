@@ -54,24 +54,30 @@ public class RatingTests
 		Assert.Equal(1, game.Count("<- <RaitingMsg><OpCode>Request</OpCode>"));
 	}
 
-	[Fact]
-	public void J18_CalibratingPlayerRowShowsItsFightsInsteadOfAPosition()
+	// A new account's first character with its fights, and others' fighters rated 1000 above it; then
+	// the rating.
+	static void OpenRating(GameFixture game, int others, int combatCount)
 	{
-		using var game = new GameFixture();
 		game.Start();
 		game.ToMainMenu();
 		lock (game.Server.Accounts)
 		{
-			for (int i = 0; i < 12; i++)
+			for (int i = 0; i < others; i++)
 			{
 				var other = game.Server.GetAccount("other" + i);
 				other.Fighters[game.Server.CreateCharacter(other, CharacterTypes.Air).CharacterID].Raiting = 1000;
 			}
 			var player = game.Server.Accounts.Values.Single(a => a.Name == "Player1");
-			player.Fighters[player.Characters[0].CharacterID].CombatCount = 3;
+			player.Fighters[player.Characters[0].CharacterID].CombatCount = combatCount;
 		}
-
 		Commands.Run("click MenuState.OnRaitingButton");
+	}
+
+	[Fact]
+	public void J18_CalibratingPlayerRowShowsItsFightsInsteadOfAPosition()
+	{
+		using var game = new GameFixture();
+		OpenRating(game, 12, 3);
 		game.Until(() => game.Screen.Contains("Calibration: К.Р. - 3/10"));
 		Assert.Contains("NoPosition: -", game.Screen);
 	}
@@ -80,16 +86,7 @@ public class RatingTests
 	public void J18_TenRowsFitInViewWithoutScrolling()
 	{
 		using var game = new GameFixture();
-		game.Start();
-		game.ToMainMenu();
-		lock (game.Server.Accounts)
-			for (int i = 0; i < 9; i++)
-			{
-				var other = game.Server.GetAccount("other" + i);
-				other.Fighters[game.Server.CreateCharacter(other, CharacterTypes.Air).CharacterID].Raiting = 1000;
-			}
-
-		Commands.Run("click MenuState.OnRaitingButton");
+		OpenRating(game, 9, 0);
 		game.Until(() => game.Screen.Contains("Position: 10."));
 		EngineHost.Step(1);
 		Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<UnityEngine.UI.Scrollbar>().value);
