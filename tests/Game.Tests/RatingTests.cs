@@ -94,15 +94,21 @@ public class RatingTests
 		Assert.Single(Regex.Matches(game.Screen, "UserName: Player1\n"));
 	}
 
+	// The settings, opened from the main menu, then their promo code button.
+	static void OpenPromoCode(GameFixture game)
+	{
+		Commands.Run("click SettingsButton");
+		game.Until(() => game.Screen.Contains("Sounds: "));
+		Commands.Run("click PromoCodeButton");
+	}
+
 	[Fact]
 	public void J19_PromoCodeCreditsAGoodCodeOnceAndRefusesAWrongOne()
 	{
 		using var game = new GameFixture();
 		game.Start();
 		game.ToMainMenu();
-		Commands.Run("click SettingsButton");
-		game.Until(() => game.Screen.Contains("Sounds: "));
-		Commands.Run("click PromoCodeButton");
+		OpenPromoCode(game);
 		game.Until(() => game.Screen.Contains("  Code: \n"));
 
 		Commands.Run("type PromoCodeState._codeInputField NOSUCHCODE");
@@ -120,9 +126,7 @@ public class RatingTests
 		// The next start: the client knows the code is used.
 		game.Start();
 		game.Until(() => game.Screen.Contains("Name: Player1"));
-		Commands.Run("click SettingsButton");
-		game.Until(() => game.Screen.Contains("Sounds: "));
-		Commands.Run("click PromoCodeButton");
+		OpenPromoCode(game);
 		Assert.Contains("Text: Вы уже использовали промокод", game.Screen);
 		Assert.DoesNotContain("  Code: ", game.Screen);
 
@@ -142,9 +146,7 @@ public class RatingTests
 		using var game = new GameFixture();
 		game.Start();
 		game.ToMainMenu();
-		Commands.Run("click SettingsButton");
-		game.Until(() => game.Screen.Contains("Sounds: "));
-		Commands.Run("click PromoCodeButton");
+		OpenPromoCode(game);
 		game.Until(() => game.Screen.Contains("  Code: \n"));
 
 		foreach (var (code, error) in new[] { ("AB", "Содержит менее 3 символов!"), ("WELCOMEWELCOME", "Содержит более 12 символов!"), ("WEL;COME", "Содержит недопустимые символы!") })
