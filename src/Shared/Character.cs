@@ -184,7 +184,7 @@ namespace Shared
       /// <summary>
       /// Cap is the total experience needed to reach level 50: (75 + 625)*49 = 34300.
       /// </summary>
-      public static readonly int MaxExperience = LevelToExperience(50);
+      public static readonly int MaxExperience = LevelToExperience(MaxLevel);
 
       #endregion //Additional fields
     }
