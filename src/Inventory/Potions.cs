@@ -491,10 +491,10 @@ namespace Inventory
 		{
 			var ms = new MemoryStream(); ms.WriteByte(SerializerVersion);
 			ms.Write(BitConverter.GetBytes(_stock.Count),0,4);
-			foreach (var pair in _stock.Values)
+			foreach (var entry in _stock.Values)
 			{
-				ms.Write(BitConverter.GetBytes((int)pair.Type), 0, 4);
-				ms.Write(BitConverter.GetBytes(pair.Count), 0, 4);
+				ms.Write(BitConverter.GetBytes((int)entry.Type), 0, 4);
+				ms.Write(BitConverter.GetBytes(entry.Count), 0, 4);
 			}
 			return ms.ToArray();
 		}
@@ -553,24 +553,24 @@ namespace Inventory
 			for (var index = 0; index < reward.SphereTypes.Count; index++)
 			{
 				var type = reward.SphereTypes[index];
-				StockValue val = null;
+				StockValue entry = null;
 				if (_stock.ContainsKey(type))
 				{
-					val = _stock[type];
+					entry = _stock[type];
 				}
 				else
 				{
-					val = new StockValue { Type = type, Count = 0 };
+					entry = new StockValue { Type = type, Count = 0 };
 				}
 
-				val.Count += reward.SphereCounts[index];
+				entry.Count += reward.SphereCounts[index];
 				// Clamped to MaxSpheresCount after adding; e.g. 9990 + 20 becomes 9999.
-				if (val.Count > MaxSpheresCount)
+				if (entry.Count > MaxSpheresCount)
 				{
-					val.Count = MaxSpheresCount;
+					entry.Count = MaxSpheresCount;
 				}
 				// Needed for a new type, since the StockValue was created outside the dictionary.
-				_stock[type] = val;
+				_stock[type] = entry;
 				Console.WriteLine("Sphere changed " + type +", was added: "+ reward.SphereCounts[index]);
 			}
 		}
