@@ -43,8 +43,8 @@ namespace Networking
 				byte[] bytes = memoryStream.ToArray();
 				// This is the byte count to decode, not an offset. For 100 bytes it decodes 97
 				// bytes starting at index 3.
-				var skip = bytes.Length - 3;
-				string xml = Encoding.UTF8.GetString(bytes, 3, skip);
+				var byteCount = bytes.Length - 3;
+				string xml = Encoding.UTF8.GetString(bytes, 3, byteCount);
 				return xml;
 			}
 		}
