@@ -198,8 +198,8 @@ public class PlayerCharacter : MonoBehaviour
             if (message.CharacterUID == this.CharacterUID)
             {
                 // need for pred callback animation
-                var clip = GetComponent<Animator>();
-                AnimatorStateInfo state = clip.GetCurrentAnimatorStateInfo(0);
+                var animator = GetComponent<Animator>();
+                AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
 
                 // This is the time left in the clip playing on layer 0. For example, a 2 s clip at
                 // normalizedTime 0.75 leaves 0.5 s. The cast waits for the current clip to finish.
