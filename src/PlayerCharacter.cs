@@ -639,10 +639,10 @@ public class PlayerCharacter : MonoBehaviour
 
     public void CasterPlayEffect(string name)
     {
-        var effectsTrans = effects.FirstOrDefault(fxDataList => fxDataList.name == name);
-        if (effectsTrans != null)
+        var effectList = effects.FirstOrDefault(fxDataList => fxDataList.name == name);
+        if (effectList != null)
         {
-            PlayEffectList(effectsTrans);
+            PlayEffectList(effectList);
         }
         else
         {
@@ -685,11 +685,11 @@ public class PlayerCharacter : MonoBehaviour
 
     public void TargetPlayEffect(string name)
     {
-        var effectsTrans = effects.FirstOrDefault(fxDataList => fxDataList.name == name);
-        if (effectsTrans != null)
+        var effectList = effects.FirstOrDefault(fxDataList => fxDataList.name == name);
+        if (effectList != null)
         {
             PlayerCharacter targetCharacter = GetPlayerCharacterByUID(_animatedCallback.TargetCharacterUID);
-            targetCharacter.PlayEffectList(effectsTrans);
+            targetCharacter.PlayEffectList(effectList);
         }
         else
         {
@@ -981,11 +981,11 @@ public class PlayerCharacter : MonoBehaviour
 
     private void PlayEffect(string effectName)
     {
-        var effectsTrans = effects.FirstOrDefault(fxDataList => fxDataList.name == effectName);
+        var effectList = effects.FirstOrDefault(fxDataList => fxDataList.name == effectName);
 
-        if (effectsTrans != null)
+        if (effectList != null)
         {
-            foreach (FxData fxData in effectsTrans)
+            foreach (FxData fxData in effectList)
             {
                 if (fxData != null)
                 {
@@ -993,7 +993,7 @@ public class PlayerCharacter : MonoBehaviour
                 }
                 else
                 {
-                    Debug.LogWarning("Error! Null reference at " + effectsTrans.name, effectsTrans);
+                    Debug.LogWarning("Error! Null reference at " + effectList.name, effectList);
                 }
             }
         }
