@@ -228,7 +228,7 @@ namespace ValbeLia.UI.Inventory
 			{
 				// Assumes exactly four slots in ChestList and ChestCells; ChestIcons is indexed by
 				// the enum value, so None needs its own sprite.
-				for(int i = 0; i < 4; i++)
+				for(int i = 0; i < Chests.ChestsCount; i++)
 				{
 					var chestType = PlayerChests.ChestList[i];
 					ChestCells[i].IconImage.sprite = ChestIcons[(int)chestType];
