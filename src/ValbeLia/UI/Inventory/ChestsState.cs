@@ -401,16 +401,16 @@ namespace ValbeLia.UI.Inventory
 
 			// RuneChances is walked from the last key down, so its last entry fills the first
 			// widget; widgets beyond the entry count are hidden.
-			var count = rewardSettings.RuneChances.Count -1;
+			var lastIndex = rewardSettings.RuneChances.Count -1;
 			for(int i = rewardSettings.RuneChances.Count; i < InfoPanel.RuneObjects.Count; i++)
 			{
 				InfoPanel.RuneObjects[i].SetActive(false);
 			}
 
-			for(int i = count; i >= 0; i--)
+			for(int i = lastIndex; i >= 0; i--)
 			{
-				InfoPanel.RuneObjects[count-i].SetActive(true);
-				InfoPanel.RuneObjects[count-i].GetComponentInChildren<Text>().text = String.Format("{0}<size=18>({1}%)</size>", rewardSettings.RuneChances.Keys[i], rewardSettings.RuneChances.Values[i] * 100f);
+				InfoPanel.RuneObjects[lastIndex-i].SetActive(true);
+				InfoPanel.RuneObjects[lastIndex-i].GetComponentInChildren<Text>().text = String.Format("{0}<size=18>({1}%)</size>", rewardSettings.RuneChances.Keys[i], rewardSettings.RuneChances.Values[i] * 100f);
 			}
 			
 			InfoPanel.GameObject.SetActive(true);
