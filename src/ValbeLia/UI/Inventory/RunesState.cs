@@ -259,22 +259,22 @@ namespace ValbeLia.UI.Inventory
       // instead of rune details.
       if (_selectedId >= PlayerRunes.StockSize)
       {
-        Chests.Reward r;
-        if (PlayerRunes.IsCanToExpand(out r))
+        Chests.Reward expandCost;
+        if (PlayerRunes.IsCanToExpand(out expandCost))
         {
           // A crystal price uses the shared cost button; a gold-only price uses FirstExpandButton,
           // whose first Text is the caption and second the price.
-          if (r.Cristals > 0)
+          if (expandCost.Cristals > 0)
           {
             InventoryInfoPanel.instance.ShowCostButton("Открыть",
-              r.Cristals,
+              expandCost.Cristals,
               OnBuyExpand);
           }
           else
           {
             var text = FirstExpandButton.GetComponentsInChildren<Text>();
             text[0].text = "Открыть";
-            text[1].text = r.Gold.ToString();
+            text[1].text = expandCost.Gold.ToString();
             FirstExpandButton.SetActive(true);
           }
         }
@@ -333,11 +333,11 @@ namespace ValbeLia.UI.Inventory
     {
       AudioManager.Play(AudioManager.SoundType.Click);
 
-      Chests.Reward r;
+      Chests.Reward expandCost;
 
-      if (PlayerRunes.IsCanToExpand(out r))
+      if (PlayerRunes.IsCanToExpand(out expandCost))
       {
-        if (r.Gold > MainState.Instance.GetGold() || r.Cristals > MainState.Instance.GetCristals())
+        if (expandCost.Gold > MainState.Instance.GetGold() || expandCost.Cristals > MainState.Instance.GetCristals())
         {
           MessageBox.Show("Нужно больше ресурсов для расширения инвентаря.");
           return;
