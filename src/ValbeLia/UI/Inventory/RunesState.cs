@@ -293,7 +293,7 @@ namespace ValbeLia.UI.Inventory
         {
           // Up to three runes can be equipped; at the limit only the large split button is
           // offered.
-          if (PlayerRunes.UsedCount < 3)
+          if (PlayerRunes.UsedCount < Runes.MaxUseCount)
           {
             UseButton.interactable = true;
             UseButton.gameObject.SetActive(true);
