@@ -314,7 +314,7 @@ namespace ValbeLia.UI.Inventory
 		public void UpdateRuneSlots(Runes playerRunes)
 		{
 			print ("Update inventory rune slots");
-			var slotOffset = ItemSlotList.Count - 3;
+			var slotOffset = ItemSlotList.Count - Runes.MaxUseCount;
 
 			int runeId = 0;
 			foreach (var rune in playerRunes.Stock) 
@@ -372,7 +372,7 @@ namespace ValbeLia.UI.Inventory
 			{				
 				// Indices in the last three entries are rune slots. They only glow when a rune
 				// occupies them, and they show no upgrade info.
-				if (_selectedSlotId >= ItemSlotList.Count - 3) {
+				if (_selectedSlotId >= ItemSlotList.Count - Runes.MaxUseCount) {
 					print ("Rune was pressed.");
 
 					var slot = ItemSlotList [_selectedSlotId].Slot;
@@ -412,7 +412,7 @@ namespace ValbeLia.UI.Inventory
 
 		public static void ShowRuneSelection(int UsedId)
 		{
-			_Instance._selectedSlotId = _Instance.ItemSlotList.Count - 3 + UsedId;
+			_Instance._selectedSlotId = _Instance.ItemSlotList.Count - Runes.MaxUseCount + UsedId;
 			_Instance.UpdateSelection (true);
 		}
 
@@ -570,7 +570,7 @@ namespace ValbeLia.UI.Inventory
 
 		IEnumerator ShowCraftUI(int slotId) 
 		{
-			if (slotId >= ItemSlotList.Count - 3) {
+			if (slotId >= ItemSlotList.Count - Runes.MaxUseCount) {
 				// Меняем таб!
 				print ("Show rune UI");
 
