@@ -50,7 +50,7 @@ namespace ValbeLia.UI.Inventory
 
             // Level 25 is treated as the cap: at or above it no cost is shown and the time text
             // becomes the max-level message.
-            if (outfitSlot.Level < 25)
+            if (outfitSlot.Level < Outfit.Slot.MaxLevel)
             {
                 UpdateUpgradeCost();
                 _upgradeCostFrame.gameObject.SetActive(true);
@@ -80,7 +80,7 @@ namespace ValbeLia.UI.Inventory
             var classId = _currentSlot.GetClass();
             // Below the cap the bar runs from the current class to the next; at the cap the
             // previous class is shown as "current" and the bar is full.
-            if (_currentSlot.Level < 25)
+            if (_currentSlot.Level < Outfit.Slot.MaxLevel)
             {
                 _classText.text = ((Outfit.ClassType)classId).ToString();
                 _nextClassText.text = ((Outfit.ClassType)classId + 1).ToString();
@@ -113,7 +113,7 @@ namespace ValbeLia.UI.Inventory
             _firstBonusText.text = GetBonusDescription(bonus1, oldBonusPart);
             _secondBonusText.text = GetBonusDescription(bonus2, oldBonusPart);
 
-            if (_currentSlot.Level < 25)
+            if (_currentSlot.Level < Outfit.Slot.MaxLevel)
             {
                 // Level is bumped temporarily to read the next level's bonus part, then restored;
                 // both steps must stay paired or the slot's real level changes.
