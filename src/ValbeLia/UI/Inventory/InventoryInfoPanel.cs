@@ -51,10 +51,10 @@ namespace ValbeLia.UI.Inventory {
             texts[0].text = actionText;
             texts[1].text = cost.ToString();
 
-            var ls = CostButton.transform as RectTransform;
-            Vector2 deltaSize = ls.sizeDelta;
+            var buttonRect = CostButton.transform as RectTransform;
+            Vector2 deltaSize = buttonRect.sizeDelta;
             deltaSize.x = texts[0].preferredWidth + texts[1].preferredWidth - 200;
-            ls.sizeDelta = deltaSize;
+            buttonRect.sizeDelta = deltaSize;
 
             CostButton.onClick.RemoveAllListeners();
             CostButton.onClick.AddListener(delegate () {
@@ -104,12 +104,12 @@ namespace ValbeLia.UI.Inventory {
             int steps = (int)(timeToStart*5);
             float stepTime = timeToStart / steps;
             float step = MaxAudioVolume / steps;
-            AudioSource a = Camera.main.GetComponent<AudioSource>();
-            while (a.volume >= step) {
-                a.volume -= step;
+            AudioSource musicSource = Camera.main.GetComponent<AudioSource>();
+            while (musicSource.volume >= step) {
+                musicSource.volume -= step;
                 yield return new WaitForSeconds(stepTime);
             }
-            a.volume = 0f;
+            musicSource.volume = 0f;
         }
 
         IEnumerator StartMusicSlowly() {
@@ -118,12 +118,12 @@ namespace ValbeLia.UI.Inventory {
             int steps = (int)(timeToStart * 5);
             float stepTime = timeToStart / steps;
             float step = MaxAudioVolume / steps;
-            AudioSource a = Camera.main.GetComponent<AudioSource>();
-            while (a.volume <= MaxAudioVolume - step) {
-                a.volume += step;
+            AudioSource musicSource = Camera.main.GetComponent<AudioSource>();
+            while (musicSource.volume <= MaxAudioVolume - step) {
+                musicSource.volume += step;
                 yield return new WaitForSeconds(stepTime);
             }
-            a.volume = MaxAudioVolume;
+            musicSource.volume = MaxAudioVolume;
         }
 
         
