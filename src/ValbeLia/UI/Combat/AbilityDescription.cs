@@ -87,12 +87,12 @@ namespace ValbeLia.UI.Combat
             if (myMeleeAbility != null)
             {
                 SetCostGradient(EnergyValue, yourFighter.Attributes.MeleeEnergyCost);
-                CompoundEffect.MeleeDamage abs = myMeleeAbility as CompoundEffect.MeleeDamage;
-                EnergyValue.text = abs.GetEnergy(yourFighter).ToString("0");
+                CompoundEffect.MeleeDamage meleeDamage = myMeleeAbility as CompoundEffect.MeleeDamage;
+                EnergyValue.text = meleeDamage.GetEnergy(yourFighter).ToString("0");
 
                 DamageValue.transform.parent.gameObject.SetActive(true);
                 SetDamageGradient(DamageValue, yourFighter);
-                DamageValue.text = abs.GetDamage(yourFighter).ToString("0");
+                DamageValue.text = meleeDamage.GetDamage(yourFighter).ToString("0");
 
                 ShowDebuffList(ability, yourFighter);
                 return;
@@ -103,12 +103,12 @@ namespace ValbeLia.UI.Combat
             if (mySpellAbility != null)
             {
                 SetCostGradient(EnergyValue, yourFighter.Attributes.SpellEnergyCost);
-                CompoundEffect.SpellDamage abs = mySpellAbility as CompoundEffect.SpellDamage;
-                EnergyValue.text = abs.GetEnergy(yourFighter).ToString("0");
+                CompoundEffect.SpellDamage spellDamage = mySpellAbility as CompoundEffect.SpellDamage;
+                EnergyValue.text = spellDamage.GetEnergy(yourFighter).ToString("0");
 
                 DamageValue.transform.parent.gameObject.SetActive(true);
                 SetDamageGradient(DamageValue, yourFighter);
-                DamageValue.text = abs.GetDamage(yourFighter).ToString("0");
+                DamageValue.text = spellDamage.GetDamage(yourFighter).ToString("0");
 
                 ShowDebuffList(ability, yourFighter);
                 return;
