@@ -74,10 +74,8 @@ namespace ValbeLia.Loading
 
             foreach (LoaderCommandBase loadCommand in Commands)
             {
-                string Debug;
                 LoadingState.LoadingText.text  = "Загрузка...";
-                Debug = "Loader: Execute " + loadCommand.name;
-                UnityEngine.Debug.Log(Debug);
+                Debug.Log("Loader: Execute " + loadCommand.name);
                 loadCommand.ProgressUpdateEvent += OnProgressUpdate;
                 yield return loadCommand.Execute();
                 loadCommand.ProgressUpdateEvent -= OnProgressUpdate;
