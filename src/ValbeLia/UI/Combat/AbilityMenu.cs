@@ -318,8 +318,8 @@ namespace ValbeLia.UI.Combat
             StartCoroutine("ShowPotionsMotion");
 
             Fighter yourFighter = CurrentEncounter.Fighters.Find(fighter => fighter.UserName == LoginState.UserName);
-            _energyPotionButton.interactable = yourFighter.Potions[2] > 0;
-            _healthPotionButton.interactable = yourFighter.Potions[1] > 0;
+            _energyPotionButton.interactable = yourFighter.Potions[(int)global::Inventory.Potions.PotionType.Energy] > 0;
+            _healthPotionButton.interactable = yourFighter.Potions[(int)global::Inventory.Potions.PotionType.Health] > 0;
         }
 
         private IEnumerator ShowPotionsMotion()
