@@ -140,9 +140,9 @@ namespace ValbeLia.UI
             {
                 _meditationPanel.Activate(false);
 
-                var ce1 = (ability.CasterCompoundEffects[0] as CompoundEffect.Meditation);
-                _meditationText.text = ce1.GetText(fighter);
-                UpdateUpgradeInfo(ce1, fighter);
+                var meditation = (ability.CasterCompoundEffects[0] as CompoundEffect.Meditation);
+                _meditationText.text = meditation.GetText(fighter);
+                UpdateUpgradeInfo(meditation, fighter);
             }
             else if (_abilityList[abilityId].Contains("Buff"))
             {
@@ -198,8 +198,8 @@ namespace ValbeLia.UI
                 btn.onClick.RemoveAllListeners();
                 // Copied into its own local so this listener keeps the first effect type after
                 // compoundPE is reassigned below.
-                var et = compoundPE.EffectType;
-                btn.onClick.AddListener(() => { OnEffectButton(_debuff1Image.gameObject, et); });
+                var debuff1EffectType = compoundPE.EffectType;
+                btn.onClick.AddListener(() => { OnEffectButton(_debuff1Image.gameObject, debuff1EffectType); });
                 _debuff1Text.text = "" + compoundPE.GetText(fighter);
                 UpdateUpgradeInfo(compoundPE);
 
@@ -208,8 +208,8 @@ namespace ValbeLia.UI
                 _debuff2Image.sprite = _spriteList["Icons/" + pe.Icon];
                 btn = _debuff2Image.GetComponent<Button>();
                 btn.onClick.RemoveAllListeners();
-                var et2 = compoundPE.EffectType;
-                btn.onClick.AddListener(() => { OnEffectButton(_debuff2Image.gameObject, et2); });
+                var debuff2EffectType = compoundPE.EffectType;
+                btn.onClick.AddListener(() => { OnEffectButton(_debuff2Image.gameObject, debuff2EffectType); });
                 _debuff2Text.text = "" + compoundPE.GetText(fighter);
             }
         }
