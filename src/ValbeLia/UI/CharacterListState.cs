@@ -480,33 +480,33 @@ namespace ValbeLia.UI
         private void UpdateMarkerPanel(CharacterTypes lastCharacter, CharacterTypes newCharacter)
         {
             // The marker fade lasts four button delays, e.g. 0.1 * 4 = 0.4 seconds.
-            float cf = ButtonDelay * 4;
+            float fadeTime = ButtonDelay * 4;
             int elementsCount = _avaliableCharacters.Count;
 
             // Marker children must follow the same order and count as _avaliableCharacters, and
             // each must have a highlight graphic as its second child.
             int currentCharacterIndex = _avaliableCharacters.IndexOf(lastCharacter);
-            _markerPanel.GetChild(currentCharacterIndex).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(0, cf, false);
+            _markerPanel.GetChild(currentCharacterIndex).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(0, fadeTime, false);
             if (currentCharacterIndex < elementsCount - 1)
             {
-                _markerPanel.GetChild(currentCharacterIndex + 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(0, cf, false);
+                _markerPanel.GetChild(currentCharacterIndex + 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(0, fadeTime, false);
             }
             if (currentCharacterIndex > 0)
             {
-                _markerPanel.GetChild(currentCharacterIndex - 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(0, cf, false);
+                _markerPanel.GetChild(currentCharacterIndex - 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(0, fadeTime, false);
             }
 
             currentCharacterIndex = _avaliableCharacters.IndexOf(newCharacter);
             // The current character gets full alpha and its direct neighbours a faint 0.15, so the
             // markers show where flipping can go next.
-            _markerPanel.GetChild(currentCharacterIndex).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(1f, cf, false);
+            _markerPanel.GetChild(currentCharacterIndex).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(1f, fadeTime, false);
             if (currentCharacterIndex < elementsCount - 1)
             {
-                _markerPanel.GetChild(currentCharacterIndex + 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(MarkerNeighborAlpha, cf, false);
+                _markerPanel.GetChild(currentCharacterIndex + 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(MarkerNeighborAlpha, fadeTime, false);
             }
             if (currentCharacterIndex > 0)
             {
-                _markerPanel.GetChild(currentCharacterIndex - 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(MarkerNeighborAlpha, cf, false);
+                _markerPanel.GetChild(currentCharacterIndex - 1).GetChild(1).GetComponent<Graphic>().CrossFadeAlpha(MarkerNeighborAlpha, fadeTime, false);
             }
         }
 
