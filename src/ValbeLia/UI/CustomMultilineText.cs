@@ -52,21 +52,21 @@ namespace ValbeLia.UI
             int childNum = transform.childCount;
             // The spare count leaves out child 0. For example, 5 children and 3 lines give 1 extra
             // line to destroy.
-            int linesToCreate = childNum - 1 - linesCount;
-            if (linesToCreate > 0)
+            int spareLines = childNum - 1 - linesCount;
+            if (spareLines > 0)
             {
                 // Удаляем линии
-                for (int i = linesToCreate; i > 0; i--)
+                for (int i = spareLines; i > 0; i--)
                 {
                     // DestroyImmediate is used so that childCount and the GetChild indices below
                     // already reflect the removal in this call.
                     DestroyImmediate(transform.GetChild(i).gameObject);
                 }
             }
-            else if (linesToCreate < 0)
+            else if (spareLines < 0)
             {
                 // Создаем новые линии
-                for (int i = 0; i > linesToCreate; i--)
+                for (int i = 0; i > spareLines; i--)
                 {
                     var line = Instantiate(LineEtalon, transform);
                     line.gameObject.SetActive(true);
@@ -92,9 +92,9 @@ namespace ValbeLia.UI
                 // The slice runs to the start of the next line. For example, line starts of 0, 12
                 // and 25 give lines 1 and 2 lengths of 12 and 13.
                 subStrLength = generator.lines[lineNum].startCharIdx - caughtChars;
-                var tempText = transform.GetChild(lineNum).GetComponent<Text>();
-                if(tempText)
-                    tempText.text = newText.Substring(caughtChars, subStrLength);
+                var lineText = transform.GetChild(lineNum).GetComponent<Text>();
+                if(lineText)
+                    lineText.text = newText.Substring(caughtChars, subStrLength);
             }
 
             caughtChars += subStrLength;
@@ -109,9 +109,9 @@ namespace ValbeLia.UI
             else
             {
                 // Выводим последнюю оставшуюся часть текста
-                var tempText = transform.GetChild(linesCount).GetComponent<Text>();
+                var lineText = transform.GetChild(linesCount).GetComponent<Text>();
                 // With no button line, the final text line must exist at child index linesCount.
-                tempText.text = newText.Substring(caughtChars);
+                lineText.text = newText.Substring(caughtChars);
             }
         }
     }
