@@ -193,7 +193,7 @@ namespace ValbeLia.UI
         /// </summary>
         void UpdateUI()
         {
-            if (MainState.CharacterInfo.Level >= 50)
+            if (MainState.CharacterInfo.Level >= Info.MaxLevel)
             {
                 ExpText.text = "1300/1300";
                 ExpProgressBar.Value = 1.0f;
