@@ -138,7 +138,7 @@ namespace ValbeLia.UI
                 levelTextGroup.SetText(level.ToString());
 
                 // Level 50 and above shows a full bar and leaves expText unchanged.
-                if (CharacterInfo.Level >= 50)
+                if (CharacterInfo.Level >= Info.MaxLevel)
                 {
                     expBar.Value = 1.0f;
                 }
@@ -167,10 +167,10 @@ namespace ValbeLia.UI
             int resultGold = GetGold() + deltaGold;
             // Gold is clamped to 999999 and crystals to 99999 at the top only; negative deltas are
             // not clamped at zero.
-            resultGold = resultGold > 999999 ? 999999 : resultGold;
+            resultGold = resultGold > MaxGoldAmount ? MaxGoldAmount : resultGold;
 
             int resultCristals = GetCristals() + deltaCristals;
-            resultCristals = resultCristals > 99999 ? 99999 : resultCristals;
+            resultCristals = resultCristals > MaxCristalAmount ? MaxCristalAmount : resultCristals;
 
             SetFunds(resultGold, resultCristals);
         }
