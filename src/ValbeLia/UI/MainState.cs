@@ -146,10 +146,10 @@ namespace ValbeLia.UI
                 {
                     expText.text = CharacterInfo.Experience + "/" + Info.LevelToExperience(level + 1);
 
-                    float curLevLimit = CharacterInfo.Experience - Info.LevelToExperience(level);
+                    float curLevExp = CharacterInfo.Experience - Info.LevelToExperience(level);
                     // Progress within the level, e.g. level thresholds 1000 and 1500 with 1200
                     // experience give 200/500 = 0.4.
-                    expBar.Value = curLevLimit / (Info.LevelToExperience(level + 1) - Info.LevelToExperience(level));
+                    expBar.Value = curLevExp / (Info.LevelToExperience(level + 1) - Info.LevelToExperience(level));
                 }
 
                 nameText.text = LoginState.UserName;
