@@ -188,12 +188,12 @@ namespace ValbeLia.UI
             const int playerVisibleRange = 7;
             var dVisibleFirstPlayerPos = playerVisibleRange;
 
-            var reabledCount = _raitingRows.Count;
-            reabledCount -= playerVisibleRange;
+            var hiddenRowsCount = _raitingRows.Count;
+            hiddenRowsCount -= playerVisibleRange;
 
             // One scroll step per clone row beyond the visible seven. Example: 17 clones give
             // dUnit = 0.1, and scrollbar 0.7 gives pos 3. Seven clones or fewer make one step.
-            var dUnit = 1f / Mathf.Max(reabledCount, 1);
+            var dUnit = 1f / Mathf.Max(hiddenRowsCount, 1);
             var pos = (1 - _scrollBar.value) / dUnit;
             // Rounds to the nearest step. With dUnit 0.1, a value of 0.74 snaps to 0.7 and 0.76
             // snaps to 0.8.
