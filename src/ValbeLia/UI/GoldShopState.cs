@@ -84,10 +84,10 @@ namespace ValbeLia.UI
       {
         if (!message.Success)
         {
-          Shared.GoldShop value;
-          if (Shared.GoldShop.Goods.TryGetValue(message.HeapType, out value))
+          Shared.GoldShop good;
+          if (Shared.GoldShop.Goods.TryGetValue(message.HeapType, out good))
           {
-            MainState.Instance.AddFunds(-value.Gold, value.Cost);
+            MainState.Instance.AddFunds(-good.Gold, good.Cost);
           }
           Debug.Log("Failed bought gold Heap type: " + message.HeapType);
         }
