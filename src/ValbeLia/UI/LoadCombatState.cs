@@ -133,7 +133,7 @@ namespace ValbeLia.UI
 
                 musicSource.volume = 0;
                 musicSource.Play();
-                for (int i = 0; i < 10; ++i)
+                for (int i = 0; i < steps; ++i)
                 {
                     musicSource.volume += volumeStep;
                     yield return new WaitForSeconds(timeStep);
