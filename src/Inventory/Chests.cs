@@ -31,12 +31,12 @@ namespace Inventory
 		/// constant breaks saves made earlier.
 		/// </summary>
 		public const int ChestsCount = 4; 
-		private const int BytesToSave = 3; 
+		private const int TypeBits = 3; 
 		/// <summary>
 		/// Three bits hold values 0–7, so ChestTypes values above 7 would be truncated when read
 		/// back.
 		/// </summary>
-		private const int ByteMask = 7; 
+		private const int TypeMask = 7; 
 		public static readonly Dictionary<Chests.ChestTypes, Chests.ChestSettings> RewardSettings = new Dictionary<Chests.ChestTypes, Chests.ChestSettings> 
 		{ 
 			{ 
@@ -157,14 +157,14 @@ namespace Inventory
 			{ 
 				// For example, data = 0b0_1001_0011 decodes as IsOpening=1, slot 0 = Wooden and
 				// not opened, and slot 1 = Golden and not opened.
-				chest.ChestList[i] = (Chests.ChestTypes)((data & (ByteMask << startBit)) >> startBit); 
-				startBit += BytesToSave; 
+				chest.ChestList[i] = (Chests.ChestTypes)((data & (TypeMask << startBit)) >> startBit); 
+				startBit += TypeBits; 
 				chest.IsOpened[i] = ((data & (0x1 << startBit)) >> startBit) > 0; 
 				startBit++; 
 			} 
 			 
 			// OpenId is read with the 3-bit mask, so values 0–7 survive a round trip.
-			chest.OpenId = (data & (ByteMask << startBit)) >> startBit; 
+			chest.OpenId = (data & (TypeMask << startBit)) >> startBit; 
  
  
 			return chest; 
@@ -182,7 +182,7 @@ namespace Inventory
 				// The value is ORed in without a mask. A type above 7 would spill into the opened
 				// bit and into the next slot.
 				resultData |= ((int)ChestList[i]) << startBit; 
-				startBit += BytesToSave; 
+				startBit += TypeBits; 
 				resultData |= IsOpened[i] ? (0x1 << startBit) : (0x0 << startBit); 
 				startBit++; 
 			} 
